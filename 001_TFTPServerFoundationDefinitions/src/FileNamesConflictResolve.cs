@@ -1,0 +1,12 @@
+namespace TFTPServer.Foundation.Definitions
+{
+    /// <summary>
+    /// How an upload is handled when a file of the same name already exists.
+    /// </summary>
+    public enum FileNamesConflictResolve
+    {
+        OverwriteFile,
+        RenameFile,
+        SendError
+    }
+}

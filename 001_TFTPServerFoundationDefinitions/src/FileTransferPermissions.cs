@@ -1,0 +1,12 @@
+namespace TFTPServer.Foundation.Definitions
+{
+    /// <summary>
+    /// Server-wide transfer rule; None refuses both directions.
+    /// </summary>
+    public enum FileTransferPermissions
+    {
+        DownloadsOnly,
+        DownloadsAndUploads,
+        None,
+    }
+}

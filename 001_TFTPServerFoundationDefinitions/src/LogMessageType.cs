@@ -1,0 +1,11 @@
+namespace TFTPServer.Foundation.Definitions
+{
+    /// <summary>
+    /// Lets the view filter entries by kind.
+    /// </summary>
+    public enum LogMessageType
+    {
+        Info,
+        Error
+    }
+}

@@ -1,0 +1,11 @@
+namespace TFTPServer.Foundation.Definitions
+{
+    /// <summary>
+    /// Direction seen from the client: Downloading means the server sends the file.
+    /// </summary>
+    public enum TFTPSessionType
+    {
+        Downloading,
+        Uploading
+    }
+}
