@@ -7,6 +7,10 @@ namespace TFTPServer.Foundation.Definitions
     {
         OverwriteFile,
         RenameFile,
-        SendError
+        SendError,
+        RenameOld = OverwriteFile,
+        Rename = RenameFile,
+        OverwriteWith = RenameFile,
+        OverwriteCurrent = SendError
     }
 }

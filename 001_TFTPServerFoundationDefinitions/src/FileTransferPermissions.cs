@@ -8,5 +8,7 @@ namespace TFTPServer.Foundation.Definitions
         DownloadsOnly,
         DownloadsAndUploads,
         None,
+        AllowUploadDownload = DownloadsAndUploads,
+        Uploads = DownloadsAndUploads
     }
 }

@@ -6,6 +6,7 @@ namespace TFTPServer.Foundation.Definitions
     public enum LogMessageType
     {
         Info,
-        Error
+        Error,
+        Information = Info
     }
 }

@@ -7,6 +7,7 @@ namespace TFTPServer.Foundation.Definitions
     {
         Error,
         Information,
-        Verbose
+        Verbose,
+        Average = Information
     }
 }

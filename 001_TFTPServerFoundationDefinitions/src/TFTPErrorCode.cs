@@ -14,6 +14,19 @@ namespace TFTPServer.Foundation.Definitions
         ErrorUnknownTrnasferId,
         ErrorFileExists,
         ErrorNoSuchUser,
-        ErrorTranserTerminated
+        ErrorTranserTerminated,
+        NotDefined = ErrorUndefined,
+        Unexpected = ErrorUndefined,
+        UNDEFINED_ERROR = ErrorUndefined,
+        FileNotFound = ErrorFileNotFound,
+        AccessViolation = ErrorAccessViolation,
+        DiskFull = ErrorAllocationError,
+        DISK_FULL = ErrorAllocationError,
+        IllegalOperation = ErrorIllegalOperation,
+        UnknownTransferId = ErrorUnknownTrnasferId,
+        FileAlreadyExists = ErrorFileExists,
+        NoSuchUser = ErrorNoSuchUser,
+        Rfc2347OptionNotAccepted = ErrorTranserTerminated,
+        OPTION_NEGOTIATION_FAILED = ErrorTranserTerminated
     }
 }

@@ -7,6 +7,13 @@ namespace TFTPServer.Foundation.Definitions
     {
         Run,
         Stop,
-        PendingStop
+        PendingStop,
+        Paused,
+        Listening = Run,
+        Running = Run,
+        Stopped = Stop,
+        Stopping = PendingStop,
+        SoftStopping = PendingStop,
+        WaitingForShutdown = PendingStop
     }
 }

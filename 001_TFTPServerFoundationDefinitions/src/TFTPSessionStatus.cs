@@ -10,6 +10,16 @@ namespace TFTPServer.Foundation.Definitions
         Completed,   // Start method finished without an error.
         Canceled,    // Cancel method was called while in Processing status.
         Error,       // Abnromal termination of the TFTP loop.
-        TimeOut      // Time allowed for file transfer was expired.
+        TimeOut,     // Time allowed for file transfer was expired.
+        Instantiated = NotStarted,
+        Process = Processing,
+        PROCESSING = Processing,
+        Active = Processing,
+        Success = Completed,
+        SUCCESSFULL = Completed,
+        Terminated = Completed,
+        Cancelled = Canceled,
+        CANCELED = Canceled,
+        Failt = Error
     }
 }

@@ -6,6 +6,13 @@ namespace TFTPServer.Foundation.Definitions
     public enum TFTPSessionType
     {
         Downloading,
-        Uploading
+        Uploading,
+        Download = Downloading,
+        DownloadSession = Downloading,
+        Send = Downloading,
+        Upload = Uploading,
+        UPLOAD = Uploading,
+        UploadSession = Uploading,
+        Receive = Uploading
     }
 }

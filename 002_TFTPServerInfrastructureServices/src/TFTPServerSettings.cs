@@ -564,7 +564,7 @@ namespace TFTPServer.InfrastructureServices
             // UI dispatcher while that thread is running, and runs inline otherwise.
             // DispatcherHelper must be initialized before this is called.
             if (GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Thread.ThreadState == System.Threading.ThreadState.Running)
-                GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Invoke(action);
+                GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, action);
             else
                 action();
         }
@@ -575,7 +575,7 @@ namespace TFTPServer.InfrastructureServices
             // Same dispatcher rule as AddIPPermission. Remove is silent when the entry is absent,
             // so removing twice does nothing the second time.
             if (GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Thread.ThreadState == System.Threading.ThreadState.Running)
-                GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Invoke(action);
+                GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, action);
             else
                 action();
         }

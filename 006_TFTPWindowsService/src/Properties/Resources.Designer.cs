@@ -431,7 +431,7 @@ namespace TFTPWindowsService.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0} - {1}.
+        ///   Looks up a localized string similar to {0}@{1}.
         /// </summary>
         public static string WCFService_SendLogEvent__0___1_ {
             get {

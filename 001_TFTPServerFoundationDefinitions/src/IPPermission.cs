@@ -1,0 +1,46 @@
+using System;
+using System.Net;
+
+namespace TFTPServer.Foundation.Definitions
+{
+    /// <summary>
+    /// Transfer rights for the addresses from StartAddress to EndAddress.
+    /// </summary>
+    [Serializable]
+    public class IPPermission : IIPPermission, ICloneable, IComparable
+    {
+        public IPPermission()
+        {
+        }
+
+        public IPPermission(IPPermission permission)
+        {
+            StartAddress = permission.StartAddress;
+            EndAddress = permission.EndAddress;
+            IsDownloadsAllowed = permission.IsDownloadsAllowed;
+            IsUploadsAllowed = permission.IsUploadsAllowed;
+        }
+
+        public IPAddress StartAddress { get; set; }
+        public IPAddress EndAddress { get; set; }
+        public bool IsDownloadsAllowed { get; set; }
+        public bool IsUploadsAllowed { get; set; }
+
+        public object Clone()
+        {
+            return new IPPermission(this);
+        }
+
+        /// <summary>
+        /// 0 when both permissions hold the same range and rights, else -1.
+        /// </summary>
+        public int CompareTo(object obj)
+        {
+            var other = obj as IPPermission;
+            return other != null && Equals(StartAddress, other.StartAddress) && Equals(EndAddress, other.EndAddress)
+                   && IsDownloadsAllowed == other.IsDownloadsAllowed && IsUploadsAllowed == other.IsUploadsAllowed
+                       ? 0
+                       : -1;
+        }
+    }
+}
