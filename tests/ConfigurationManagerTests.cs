@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using TFTPServer.Foundation.Definitions;
+using TFTPServer.InfrastructureServices;
+using TFTPServer.NetworkOperationsManager;
+using Xunit;
+using Server = TFTPServer.NetworkOperationsManager.TFTPServer;
+
+namespace TFTPServer.Tests
+{
+    public class ConfigurationManagerTests : IDisposable
+    {
+        private readonly Logger _logger = new Logger();
+        private readonly FileManager _files = new FileManager();
+        private readonly SecurityManager _security = new SecurityManager();
+        private readonly Server _server;
+        private readonly RemoteAgent.RemoteAgent _agent;
+        private readonly ConfigurationManager _manager;
+        private readonly string _fileName = Guid.NewGuid().ToString("N") + ".settings";
+
+        public ConfigurationManagerTests()
+        {
+            _server = new Server(_files, _logger, _security);
+            _agent = new RemoteAgent.RemoteAgent(_server, new UdpSocketFactory(), _logger);
+            _manager = new ConfigurationManager(_logger, _files, _security, _server, _agent);
+        }
+
+        public void Dispose()
+        {
+            _server.Terminate();
+            _agent.Stop();
+            _logger.EndSaveToFile();
+            File.Delete(Path.Combine(_manager.SettingsDirectoryPath, _fileName));
+        }
+
+        [Fact]
+        public void SaveAndLoad_RestoreChangedSettings()
+        {
+            var settings = _manager.ServerSettings;
+            settings.BindingPort = 6969;
+            settings.RootFolder = TestEnvironment.NewFolder();
+            settings.FileConflictResolve = FileNamesConflictResolve.SendError;
+            settings.IPPermissions.Add(new IPPermission { StartAddress = IPAddress.Parse("10.0.0.1"), EndAddress = IPAddress.Parse("10.0.0.9"), IsDownloadsAllowed = true });
+            settings.RemoteAgentIPPermissions.Add(new RemoteAgentIPPermission { StartAddress = IPAddress.Parse("127.0.0.1"), EndAddress = IPAddress.Parse("127.0.0.2") });
+            _manager.SavePersistingSettings(_fileName);
+
+            var other = new ConfigurationManager(_logger, _files, new SecurityManager(), _server, _agent);
+            var before = other.ServerSettings;
+            other.LoadPersistingSettings(_fileName);
+            Assert.Same(before, other.ServerSettings);
+            Assert.Equal(0, settings.CompareTo(other.ServerSettings));
+
+            other.LoadPersistingSettings("missing-" + _fileName);
+            Assert.Equal(0, other.DefaultServerSettings.CompareTo(new ConfigurationManager(_logger, _files, new SecurityManager(), _server, _agent).ServerSettings));
+        }
+
+        [Fact]
+        public void ApplySettings_ReachesServerFilesSecurityLoggerAndAgent()
+        {
+            var settings = _manager.ServerSettings;
+            settings.BindingIP = "127.0.0.1";
+            settings.BindingPort = TestEnvironment.FreeUdpPort();
+            settings.RootFolder = TestEnvironment.NewFolder();
+            settings.LogDetailsLevel = LoggingDetailsLevel.Error;
+            _manager.ApplySettings();
+            _server.Run();
+            var firstPortLine = "Interface 127.0.0.1, Port " + settings.BindingPort;
+
+            var root = TestEnvironment.NewFolder();
+            File.WriteAllText(Path.Combine(root, "new.txt"), "new root");
+            settings.RootFolder = root;
+            settings.BindingPort = TestEnvironment.FreeUdpPort();
+            settings.IsDirFileUsed = true;
+            settings.IsUploadLimitUsed = true;
+            settings.UploadLimitSize = 1;
+            settings.LogDetailsLevel = LoggingDetailsLevel.Information;
+            settings.IsRemoteAgentEnabled = true;
+            settings.RemoteAgentInterface = "127.0.0.1";
+            settings.RemoteAgentPort = TestEnvironment.FreeUdpPort();
+            bool applied = false;
+            _manager.NewSettingsApplied += (s, e) => applied = true;
+            _manager.ApplySettings();
+
+            Assert.True(applied);
+            using (var client = new TftpClient(settings.BindingPort))
+            {
+                Assert.Equal("new root", System.Text.Encoding.ASCII.GetString(client.Get("new.txt")));
+                Assert.Contains("new.txt", System.Text.Encoding.UTF8.GetString(client.Get("dir.txt")));
+                Assert.False(client.Put("big.bin", new byte[1024 * 1024 + 512]));
+            }
+            Assert.True(_agent.IsRunning);
+            using (var remote = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
+            {
+                remote.Client.ReceiveTimeout = 5000;
+                remote.Send(new byte[] { 100, 200, 1 }, 3, new IPEndPoint(IPAddress.Loopback, settings.RemoteAgentPort));
+                var from = new IPEndPoint(IPAddress.Any, 0);
+                Assert.Equal(new byte[] { 100, 201, 1 }, remote.Receive(ref from));
+            }
+
+            settings.IPPermissions.Add(new IPPermission { StartAddress = IPAddress.Parse("127.0.0.1"), EndAddress = IPAddress.Parse("127.0.0.1") });
+            settings.IsRemoteAgentEnabled = false;
+            _manager.ApplySettings();
+            using (var client = new TftpClient(settings.BindingPort))
+                Assert.Null(client.Get("new.txt"));
+            Assert.False(_agent.IsRunning);
+
+            _logger.EndSaveToFile();
+            var log = File.ReadAllText(Path.Combine(_manager.SettingsDirectoryPath, "TFTPServer.log"));
+            Assert.Contains("new.txt: Download finished", log);
+            Assert.DoesNotContain(firstPortLine, log);
+        }
+    }
+
+    public class IoCContainerTests
+    {
+        [Fact]
+        public void RegisterAsSingleton_GivesOneInstanceForInterfaceAndClass()
+        {
+            var container = new IoCContainer();
+            container.RegisterAsSingleton<ILogger, Logger>();
+            container.RegisterAsSingleton<IFileManager, FileManager>();
+            container.RegisterAsSingleton<ISecurityManager, SecurityManager>();
+            container.RegisterInstance(typeof(IIoCContainer), container);
+
+            Assert.Same(container.Resolve<ILogger>(), container.Resolve<Logger>());
+            Assert.Same(container, container.Resolve<IIoCContainer>());
+            var server = container.Resolve<Server>();
+            Assert.NotSame(server, container.Resolve<Server>());
+        }
+    }
+}
