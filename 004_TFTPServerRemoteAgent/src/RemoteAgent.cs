@@ -137,7 +137,7 @@ namespace TFTPServer.RemoteAgent
                         break;
                 }
             }
-            catch (ArgumentNullException argumentNullException)
+            catch (ArgumentException argumentNullException)
             {
                 System.Diagnostics.Trace.TraceError(argumentNullException.Message);
                 IPEndPoint remoteEndPoint = GetIpEndPoint(block.EndPoint);
