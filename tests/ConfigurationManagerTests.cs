@@ -96,7 +96,9 @@ namespace TFTPServer.Tests
                 remote.Client.ReceiveTimeout = 5000;
                 remote.Send(new byte[] { 100, 200, 1 }, 3, new IPEndPoint(IPAddress.Loopback, settings.RemoteAgentPort));
                 var from = new IPEndPoint(IPAddress.Any, 0);
-                Assert.Equal(new byte[] { 100, 201, 1 }, remote.Receive(ref from));
+                byte[] reply;
+                do reply = remote.Receive(ref from); while (reply[1] == 203); // updates of the failed upload may come first
+                Assert.Equal(new byte[] { 100, 201, 1 }, reply);
             }
 
             settings.IPPermissions.Add(new IPPermission { StartAddress = IPAddress.Parse("127.0.0.1"), EndAddress = IPAddress.Parse("127.0.0.1") });

@@ -562,11 +562,7 @@ namespace TFTPServer.InfrastructureServices
             // ObservableCollection raises CollectionChanged on the thread that changes it, and WPF
             // bindings need that on the UI thread. So the add is marshalled through the MVVM Light
             // UI dispatcher while that thread is running, and runs inline otherwise.
-            // DispatcherHelper must be initialized before this is called.
-            if (GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Thread.ThreadState == System.Threading.ThreadState.Running)
-                GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, action);
-            else
-                action();
+            DispatcherInvoker.Invoke(action);
         }
 
         public void RemoveIPPermission(IPPermission ipPermission)
@@ -574,10 +570,7 @@ namespace TFTPServer.InfrastructureServices
             Action action = () => IPPermissions.Remove(ipPermission);
             // Same dispatcher rule as AddIPPermission. Remove is silent when the entry is absent,
             // so removing twice does nothing the second time.
-            if (GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Thread.ThreadState == System.Threading.ThreadState.Running)
-                GalaSoft.MvvmLight.Threading.DispatcherHelper.UIDispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Send, action);
-            else
-                action();
+            DispatcherInvoker.Invoke(action);
         }
 
         #region ICloneable

@@ -394,12 +394,14 @@ namespace TFTPServer.NetworkOperationsManager
                     _listener.Stop();
                     _listener = null;
                 }
-
-                StopSessions();
-
-                _logger.AddInformation(Resources.TFTPServer_Terminate_Trying_to_terminate_server);
-                _logger.AddInformation(Resources.TFTPServer_Stop_Server_stopped);
             }
+
+            // Cancelled outside _locker: a finishing session holds its own lock while it takes
+            // _locker to leave Sessions, so cancelling under _locker could deadlock with it.
+            StopSessions();
+
+            _logger.AddInformation(Resources.TFTPServer_Terminate_Trying_to_terminate_server);
+            _logger.AddInformation(Resources.TFTPServer_Stop_Server_stopped);
         }
 
         /// <summary>
@@ -409,7 +411,9 @@ namespace TFTPServer.NetworkOperationsManager
         {
             // Copied into a list first because cancelling a session can remove it from _sessions
             // during the loop. Only sessions with Active status are cancelled.
-            var activeSessions = _sessions.Where(p => p.Status == TFTPSessionStatus.Active).ToList();
+            List<ITFTPSession> activeSessions;
+            lock (_locker)
+                activeSessions = _sessions.Where(p => p.Status == TFTPSessionStatus.Active).ToList();
 
             foreach (var t in activeSessions)
                 t.Cancel();

@@ -174,10 +174,10 @@ namespace TFTPWindowsService
                     break;
                 case softStopServerCancel:
                     SaveLog(Resources.TFTPService_OnCustomCommand_Cancel_stop, LogMessageType.Info);
-                    // Cleared before StartTFTPServer, so Run is only attempted if the server is
-                    // Stopped or Paused.
-                    _isPendingStop = false;
+                    // Cleared after StartTFTPServer, which runs the server again while the drain
+                    // is pending, so the last session's end no longer stops the service.
                     StartTFTPServer();
+                    _isPendingStop = false;
                     break;
             }
         }

@@ -18,7 +18,7 @@ namespace TFTPWindowsService
             if (!_isInfo) return;
 
             TFTPServer.InfrastructureServices.LogMessage msg;
-            msg = new TFTPServer.InfrastructureServices.LogMessage(LogMessageType.Info, message);
+            msg = new TFTPServer.InfrastructureServices.LogMessage(TFTPServer.Foundation.Definitions.LogMessageType.Info, message);
             // Storing, saving to file and queuing the client notice happen under one lock, so
             // entries from concurrent callers are not interleaved.
             lock (_locker)
@@ -40,7 +40,7 @@ namespace TFTPWindowsService
             if (!_isError) return;
 
             TFTPServer.InfrastructureServices.LogMessage msg;
-            msg = new TFTPServer.InfrastructureServices.LogMessage(LogMessageType.Error, message);
+            msg = new TFTPServer.InfrastructureServices.LogMessage(TFTPServer.Foundation.Definitions.LogMessageType.Error, message);
             lock (_locker)
             {
                 Messages.Add(msg);

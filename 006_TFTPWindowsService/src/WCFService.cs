@@ -71,9 +71,6 @@ namespace TFTPWindowsService
                 eventLog.WriteEntry(Resources.WCFService_StartWCFService_Starting_WCF_service);
 
                 ServiceHost.Open();
-                // Raises the manual flow-control limit by 999 messages on top of the current limit
-                // once the host is open.
-                ServiceHost.IncrementManualFlowControlLimit(999);
 
                 eventLog.WriteEntry(Resources.WCFService_StartWCFService_Started_WCF_service);
             }

@@ -1,0 +1,228 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Reflection;
+using System.ServiceModel;
+using System.Threading;
+using TFTPServer.Foundation.Definitions;
+using TFTPServer.InfrastructureServices;
+using TFTPServer.InfrastructureServices.TFTPServiceReference;
+using TFTPServer.NetworkOperationsManager;
+using TFTPWindowsService;
+using Xunit;
+using Xunit.Abstractions;
+using Xunit.Sdk;
+using Server = TFTPServer.NetworkOperationsManager.TFTPServer;
+
+namespace TFTPServer.Tests
+{
+    /// <summary>
+    /// Runs the test methods by name: the service's WCF host is static and closes for good on stop.
+    /// </summary>
+    public class ByNameOrderer : ITestCaseOrderer
+    {
+        public IEnumerable<TTestCase> OrderTestCases<TTestCase>(IEnumerable<TTestCase> testCases) where TTestCase : ITestCase
+        {
+            return testCases.OrderBy(t => t.TestMethod.Method.Name);
+        }
+    }
+
+    /// <summary>
+    /// One TFTPService for the class, started as the service manager does, on a thread of its own.
+    /// </summary>
+    public class ServiceFixture : IDisposable
+    {
+        public readonly string EventLogFolder = TestEnvironment.NewFolder();
+        internal readonly TFTPService Service;
+        public readonly ConfigurationManager Settings;
+        public readonly string SettingsFile;
+        private readonly byte[] _savedSettings;
+
+        public ServiceFixture()
+        {
+            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + EventLogFolder);
+            var server = new Server(new FileManager(), new Logger(), new SecurityManager());
+            Settings = new ConfigurationManager(new Logger(), new FileManager(), new SecurityManager(), server, new RemoteAgent.RemoteAgent(server, new UdpSocketFactory(), new Logger()));
+            SettingsFile = Path.Combine(Settings.SettingsDirectoryPath, "TFTPServer.settings");
+            _savedSettings = File.Exists(SettingsFile) ? File.ReadAllBytes(SettingsFile) : null;
+            var settings = Settings.ServerSettings;
+            settings.RootFolder = TestEnvironment.NewFolder();
+            settings.BindingIP = settings.RemoteAgentInterface = "127.0.0.1";
+            settings.BindingPort = TestEnvironment.FreeUdpPort();
+            settings.RemoteAgentPort = TestEnvironment.FreeUdpPort();
+            settings.IsRemoteAgentEnabled = true;
+            settings.TransferPermissions = FileTransferPermissions.DownloadsOnly;
+            settings.FileConflictResolve = FileNamesConflictResolve.SendError;
+            settings.IPPermissions.Add(new IPPermission { StartAddress = IPAddress.Parse("127.0.0.1"), EndAddress = IPAddress.Parse("127.0.0.1"), IsDownloadsAllowed = true, IsUploadsAllowed = true });
+            Settings.SavePersistingSettings();
+
+            Service = new TFTPService();
+            Call("OnStart", new object[] { new string[0] });
+        }
+
+        public void Call(string method, params object[] args)
+        {
+            var thread = new Thread(() => typeof(TFTPService).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(Service, args));
+            thread.Start();
+            thread.Join();
+        }
+
+        public T Resolve<T>()
+        {
+            return IoCContainer.Instance.Resolve<T>();
+        }
+
+        public string EventLogText()
+        {
+            return string.Join("\n", Directory.GetFiles(EventLogFolder, "*.log", SearchOption.AllDirectories).Select(File.ReadAllText));
+        }
+
+        public void Dispose()
+        {
+            if (Resolve<ITFTPServer>().Status != TFTPServerStatus.Stop) Service.Stop();
+            if (_savedSettings != null) File.WriteAllBytes(SettingsFile, _savedSettings);
+            else File.Delete(SettingsFile);
+        }
+    }
+
+    [TestCaseOrderer("TFTPServer.Tests.ByNameOrderer", "TFTPServer.Tests")]
+    public class TFTPServiceTests : IClassFixture<ServiceFixture>
+    {
+        private readonly ServiceFixture _fixture;
+        private static readonly Logger ClientLogger = new Logger { IsInformationShown = true };
+        private static readonly Server ClientMirror = new Server(new FileManager(), ClientLogger, new SecurityManager());
+        private static readonly List<TFTPServerStatus> ClientStatuses = new List<TFTPServerStatus>();
+
+        public TFTPServiceTests(ServiceFixture fixture)
+        {
+            _fixture = fixture;
+        }
+
+        private ITFTPServer Server
+        {
+            get { return _fixture.Resolve<ITFTPServer>(); }
+        }
+
+        [Fact]
+        public void Job1_Start_LoadsAppliesAndStartsServerAndAgent()
+        {
+            Assert.Equal(TFTPServerStatus.Run, Server.Status);
+            Assert.Equal(_fixture.Settings.ServerSettings.BindingPort, Server.ListenPort);
+            Assert.True(_fixture.Resolve<IRemoteAgent>().IsRunning);
+            Assert.Contains("TFTP server started", _fixture.EventLogText());
+            var logger = _fixture.Resolve<ILogger>();
+            Assert.True(logger.IsSaveToFile);
+            Assert.Contains(logger.Messages, m => m.Message.Contains("TFTP server started"));
+        }
+
+        [Fact]
+        public void Job2_Tftp_DownloadsAndUploadsWithSettings()
+        {
+            var root = _fixture.Settings.ServerSettings.RootFolder;
+            File.WriteAllText(Path.Combine(root, "served.txt"), "served");
+            using (var client = new TftpClient(Server.ListenPort))
+            {
+                Assert.Equal("served", System.Text.Encoding.ASCII.GetString(client.Get("served.txt")));
+                Assert.True(client.Put("uploaded.txt", new byte[700]));
+                Assert.False(client.Put("served.txt", new byte[10]));
+                Assert.Equal(6, client.ErrorCode);
+            }
+            Assert.True(TestEnvironment.WaitFor(() => File.Exists(Path.Combine(root, "uploaded.txt")) && new FileInfo(Path.Combine(root, "uploaded.txt")).Length == 700));
+        }
+
+        [Fact]
+        public void Job3_SettingsFile_ChangeIsReloadedAndApplied()
+        {
+            var port = TestEnvironment.FreeUdpPort();
+            _fixture.Settings.ServerSettings.BindingPort = port;
+            _fixture.Settings.SavePersistingSettings();
+            Assert.True(TestEnvironment.WaitFor(() => Server.ListenPort == port, 10000));
+            File.WriteAllText(Path.Combine(_fixture.Settings.ServerSettings.RootFolder, "moved.txt"), "moved");
+            // The port is set before the restart that binds it.
+            Assert.True(TestEnvironment.WaitFor(() =>
+            {
+                using (var client = new TftpClient(port))
+                    try { return client.Get("moved.txt") != null; } catch (System.Net.Sockets.SocketException) { return false; }
+            }, 15000));
+        }
+
+        [Fact]
+        public void Job4_Wcf_FirstClientStartsServerAndReceivesNotifications()
+        {
+            Server.Terminate();
+            ServiceCallbacks.OnStatusChanged += (s, e) => { lock (ClientStatuses) ClientStatuses.Add(e.Status); };
+            var clientSettings = new ConfigurationManager(new Logger(), new FileManager(), new SecurityManager(), ClientMirror, null);
+            ServiceCallbacks.SubscribeToNotifications(ClientLogger, ClientMirror, clientSettings);
+            Assert.True(TestEnvironment.WaitFor(() => Server.Status == TFTPServerStatus.Run && ClientStatuses.Contains(TFTPServerStatus.Run), 10000));
+
+            var sessions = new List<string>();
+            ClientMirror.Sessions.CollectionChanged += (s, e) => { lock (sessions) sessions.Add(e.Action.ToString()); };
+            File.WriteAllBytes(Path.Combine(_fixture.Settings.ServerSettings.RootFolder, "watched.bin"), new byte[300000]);
+            using (var client = new TftpClient(Server.ListenPort))
+                client.Get("watched.bin");
+            Assert.True(TestEnvironment.WaitFor(() => { lock (sessions) return sessions.Contains("Add") && sessions.Contains("Remove"); }));
+            Assert.True(TestEnvironment.WaitFor(() => ClientLogger.Messages.Any(m => m.Message.Contains("watched.bin: Download finished"))));
+
+            var service = _fixture.Resolve<ServiceConfigurationManager>();
+            service.ServerSettings.Timeout = 9;
+            service.SavePersistingSettings();
+            Assert.True(TestEnvironment.WaitFor(() => clientSettings.ServerSettings.Timeout == 9));
+
+            var dropped = new WCFServiceClient(new InstanceContext(new ServiceCallbacks()));
+            dropped.RegisterToListen();
+            Thread.Sleep(500);
+            dropped.Abort();
+            for (int i = 0; i < 3; i++) _fixture.Resolve<ILogger>().AddError("after drop " + i);
+            Assert.True(WCFService.IsClientConnected);
+            Assert.True(TestEnvironment.WaitFor(() => ClientLogger.Messages.Any(m => m.Message.Contains("after drop 2"))));
+            using (var client = new TftpClient(Server.ListenPort))
+                Assert.NotNull(client.Get("watched.bin"));
+        }
+
+        private void HoldDownload(TftpClient client, out IPEndPoint session)
+        {
+            File.WriteAllBytes(Path.Combine(_fixture.Settings.ServerSettings.RootFolder, "held.bin"), new byte[100]);
+            client.Send(TftpClient.Request(1, "held.bin"), new IPEndPoint(IPAddress.Loopback, Server.ListenPort));
+            client.Receive(out session);
+            Assert.True(TestEnvironment.WaitFor(() => Server.Sessions.Count == 1));
+        }
+
+        [Fact]
+        public void Job5_SoftStopCancel_ResumesServer()
+        {
+            using (var client = new TftpClient(Server.ListenPort))
+            {
+                IPEndPoint session;
+                HoldDownload(client, out session);
+                _fixture.Call("OnCustomCommand", 128);
+                Assert.Equal(TFTPServerStatus.PendingStop, Server.Status);
+                _fixture.Call("OnCustomCommand", 129);
+                Assert.Equal(TFTPServerStatus.Run, Server.Status);
+                client.Send(new byte[] { 0, 4, 0, 1 }, session);
+                Assert.True(TestEnvironment.WaitFor(() => Server.Sessions.Count == 0));
+            }
+            Thread.Sleep(300);
+            Assert.Equal(TFTPServerStatus.Run, Server.Status);
+        }
+
+        [Fact]
+        public void Job6_SoftStop_DrainsThenStopsService()
+        {
+            using (var client = new TftpClient(Server.ListenPort))
+            {
+                IPEndPoint session;
+                HoldDownload(client, out session);
+                _fixture.Call("OnCustomCommand", 128);
+                Assert.Equal(TFTPServerStatus.PendingStop, Server.Status);
+                client.Send(new byte[] { 0, 4, 0, 1 }, session);
+            }
+            Assert.True(TestEnvironment.WaitFor(() => !_fixture.Resolve<ILogger>().IsSaveToFile));
+            Assert.Equal(TFTPServerStatus.Stop, Server.Status);
+            Assert.False(_fixture.Resolve<IRemoteAgent>().IsRunning);
+            Assert.True(TestEnvironment.WaitFor(() => { lock (ClientStatuses) return ClientStatuses.Last() == TFTPServerStatus.Stop; }));
+            Assert.Contains("WCF service stoped", _fixture.EventLogText());
+        }
+    }
+}
