@@ -66,6 +66,9 @@ namespace TFTPServer.UI
 				_container.RegisterAsSingleton<ViewInterfaces.ISettingsView, View.SettingsView>();
 				_container.RegisterAsSingleton<IUdpSocketFactory, TFTPServer.NetworkOperationsManager.UdpSocketFactory>();
 				_container.RegisterAsSingleton<IRemoteAgent, TFTPServer.RemoteAgent.RemoteAgent>();
+				_container.RegisterAsSingleton<IMessageBoxService, MessageBoxService>();
+				_container.RegisterAsSingleton<IWindowService, WindowService>();
+				_container.RegisterAsSingleton<IFolderBrowserDialogService, FolderBrowserDialogService>();
 
 				//Resolve dependencies for Main View, Main ViewModel
 				var configManager = _container.Resolve<IConfigurationManager>();
