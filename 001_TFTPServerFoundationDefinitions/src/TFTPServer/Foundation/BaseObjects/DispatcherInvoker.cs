@@ -10,7 +10,7 @@ namespace TFTPServer.Foundation.BaseObjects
     /// running, and waits for it; else on the caller's thread. A dispatcher that leaves a queued
     /// action unrun for a second runs no loop (mono-service calls OnStart, and so
     /// DispatcherHelper.Initialize, on its main thread, which stays alive without one): it is not
-    /// waited on again.
+    /// waited on again until it runs one.
     /// </summary>
     public static class DispatcherInvoker
     {
@@ -26,13 +26,20 @@ namespace TFTPServer.Foundation.BaseObjects
                 return;
             }
 
+            // Whichever side claims the action first runs it: the dispatcher, or the caller after a
+            // second; a dispatcher that runs it late does run a loop and is waited on again.
             var done = new ManualResetEvent(false);
+            int claimed = 0;
             dispatcher.BeginInvoke(DispatcherPriority.Send, (Action)(() =>
             {
-                action();
-                done.Set();
+                _dispatcherWithoutLoop = null;
+                if (Interlocked.Exchange(ref claimed, 1) == 0)
+                {
+                    action();
+                    done.Set();
+                }
             }));
-            if (!done.WaitOne(1000))
+            if (!done.WaitOne(1000) && Interlocked.Exchange(ref claimed, 1) == 0)
             {
                 _dispatcherWithoutLoop = dispatcher;
                 action();
