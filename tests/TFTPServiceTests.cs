@@ -165,6 +165,18 @@ namespace TFTPServer.Tests
             Assert.True(TestEnvironment.WaitFor(() => { lock (sessions) return sessions.Contains("Add") && sessions.Contains("Remove"); }));
             Assert.True(TestEnvironment.WaitFor(() => ClientLogger.Messages.Any(m => m.Message.Contains("watched.bin: Download finished"))));
 
+            File.WriteAllBytes(Path.Combine(_fixture.Settings.ServerSettings.RootFolder, "progress.bin"), new byte[1000]);
+            using (var client = new TftpClient(Server.ListenPort))
+            {
+                IPEndPoint session;
+                client.Send(TftpClient.Request(1, "progress.bin"), new IPEndPoint(IPAddress.Loopback, Server.ListenPort));
+                client.Receive(out session);
+                client.Send(new byte[] { 0, 4, 0, 1 }, session);
+                client.Receive(out session);
+                Assert.True(TestEnvironment.WaitFor(() => ClientMirror.Sessions.Any(m => m.FileName == "progress.bin" && m.Processed == 512)));
+                client.Send(new byte[] { 0, 4, 0, 2 }, session);
+            }
+
             var service = _fixture.Resolve<ServiceConfigurationManager>();
             service.ServerSettings.Timeout = 9;
             service.SavePersistingSettings();
