@@ -154,8 +154,11 @@ namespace TFTPServer.Tests
             Server.Terminate();
             ServiceCallbacks.OnStatusChanged += (s, e) => { lock (ClientStatuses) ClientStatuses.Add(e.Status); };
             var clientSettings = new ConfigurationManager(new Logger(), new FileManager(), new SecurityManager(), ClientMirror, null);
-            ServiceCallbacks.SubscribeToNotifications(ClientLogger, ClientMirror, clientSettings);
-            Assert.True(TestEnvironment.WaitFor(() => Server.Status == TFTPServerStatus.Run && ClientStatuses.Contains(TFTPServerStatus.Run), 10000));
+            // From a thread without xunit's synchronization context, which WCF would post callbacks to.
+            var subscriber = new Thread(() => ServiceCallbacks.SubscribeToNotifications(ClientLogger, ClientMirror, clientSettings));
+            subscriber.Start();
+            subscriber.Join();
+            Assert.True(TestEnvironment.WaitFor(() => Server.Status == TFTPServerStatus.Run && ClientStatuses.Contains(TFTPServerStatus.Run), 10000), Server.Status + " " + ClientStatuses.Count);
 
             var sessions = new List<string>();
             ClientMirror.Sessions.CollectionChanged += (s, e) => { lock (sessions) sessions.Add(e.Action.ToString()); };
