@@ -4,14 +4,10 @@ using System.Windows.Input;
 namespace TFTPServer.UI.ViewModel
 {
 	/// <summary>
-	/// A command over delegates; Text is its caption for menus and buttons. WPF's CommandManager
-	/// tells bound controls when to ask CanExecute again.
+	/// A command over delegates that takes no parameter; see RelayCommand&lt;T&gt;.
 	/// </summary>
-	public class RelayCommand : ICommand
+	public class RelayCommand : RelayCommand<object>
 	{
-		private readonly Action _execute;
-		private readonly Func<bool> _canExecute;
-
 		public RelayCommand(Action execute) : this(execute, null, null)
 		{
 		}
@@ -21,31 +17,15 @@ namespace TFTPServer.UI.ViewModel
 		}
 
 		public RelayCommand(Action execute, Func<bool> canExecute, string text)
+			: base(parameter => execute(), canExecute == null ? null : new Predicate<object>(parameter => canExecute()), text)
 		{
-			_execute = execute;
-			_canExecute = canExecute;
-			Text = text;
-		}
-
-		public string Text { get; private set; }
-
-		public event EventHandler CanExecuteChanged
-		{
-			add { CommandManager.RequerySuggested += value; }
-			remove { CommandManager.RequerySuggested -= value; }
-		}
-
-		public bool CanExecute(object parameter)
-		{
-			return _canExecute == null || _canExecute();
-		}
-
-		public void Execute(object parameter)
-		{
-			_execute();
 		}
 	}
 
+	/// <summary>
+	/// A command over delegates; Text is its caption for menus and buttons. WPF's CommandManager
+	/// tells bound controls when to ask CanExecute again.
+	/// </summary>
 	public class RelayCommand<T> : ICommand
 	{
 		private readonly Action<T> _execute;
