@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using TFTPServer.Foundation.Definitions;
@@ -64,6 +65,8 @@ namespace TFTPServer.Tests
             settings.BindingPort = TestEnvironment.FreeUdpPort();
             settings.RootFolder = TestEnvironment.NewFolder();
             settings.LogDetailsLevel = LoggingDetailsLevel.Error;
+            var logFile = Path.Combine(_manager.SettingsDirectoryPath, "TFTPServer.log");
+            long logStart = File.Exists(logFile) ? new FileInfo(logFile).Length : 0; // the log file is appended to by every run
             _manager.ApplySettings();
             _server.Run();
             var firstPortLine = "Interface 127.0.0.1, Port " + settings.BindingPort;
@@ -109,7 +112,7 @@ namespace TFTPServer.Tests
             Assert.False(_agent.IsRunning);
 
             _logger.EndSaveToFile();
-            var log = File.ReadAllText(Path.Combine(_manager.SettingsDirectoryPath, "TFTPServer.log"));
+            var log = System.Text.Encoding.UTF8.GetString(File.ReadAllBytes(logFile).Skip((int)logStart).ToArray());
             Assert.Contains("new.txt: Download finished", log);
             Assert.DoesNotContain(firstPortLine, log);
         }

@@ -158,7 +158,7 @@ namespace TFTPServer.Tests
             var subscriber = new Thread(() => ServiceCallbacks.SubscribeToNotifications(ClientLogger, ClientMirror, clientSettings));
             subscriber.Start();
             subscriber.Join();
-            Assert.True(TestEnvironment.WaitFor(() => Server.Status == TFTPServerStatus.Run && ClientStatuses.Contains(TFTPServerStatus.Run), 10000), Server.Status + " " + ClientStatuses.Count);
+            Assert.True(TestEnvironment.WaitFor(() => Server.Status == TFTPServerStatus.Run && ClientStatuses.Contains(TFTPServerStatus.Run), 10000), Server.Status + " " + ClientStatuses.Count + _fixture.EventLogText());
 
             var sessions = new List<string>();
             ClientMirror.Sessions.CollectionChanged += (s, e) => { lock (sessions) sessions.Add(e.Action.ToString()); };
