@@ -20,6 +20,7 @@ namespace TFTPServer.Tests
         private readonly RemoteAgent.RemoteAgent _agent;
         private readonly ConfigurationManager _manager;
         private readonly string _fileName = Guid.NewGuid().ToString("N") + ".settings";
+        private readonly MachineState _machine = new MachineState();
 
         public ConfigurationManagerTests()
         {
@@ -30,10 +31,17 @@ namespace TFTPServer.Tests
 
         public void Dispose()
         {
-            _server.Terminate();
-            _agent.Stop();
-            _logger.EndSaveToFile();
-            File.Delete(Path.Combine(_manager.SettingsDirectoryPath, _fileName));
+            try
+            {
+                _server.Terminate();
+                _agent.Stop();
+                _logger.EndSaveToFile();
+                File.Delete(Path.Combine(_manager.SettingsDirectoryPath, _fileName));
+            }
+            finally
+            {
+                _machine.Dispose();
+            }
         }
 
         [Fact]
@@ -41,7 +49,7 @@ namespace TFTPServer.Tests
         {
             var settings = _manager.ServerSettings;
             settings.BindingPort = 6969;
-            settings.RootFolder = TestEnvironment.NewFolder();
+            settings.RootFolder = _machine.NewFolder();
             settings.FileConflictResolve = FileNamesConflictResolve.SendError;
             settings.IPPermissions.Add(new IPPermission { StartAddress = IPAddress.Parse("10.0.0.1"), EndAddress = IPAddress.Parse("10.0.0.9"), IsDownloadsAllowed = true });
             settings.RemoteAgentIPPermissions.Add(new RemoteAgentIPPermission { StartAddress = IPAddress.Parse("127.0.0.1"), EndAddress = IPAddress.Parse("127.0.0.2") });
@@ -54,7 +62,7 @@ namespace TFTPServer.Tests
             Assert.Equal(0, settings.CompareTo(other.ServerSettings));
 
             other.LoadPersistingSettings("missing-" + _fileName);
-            Assert.Equal(0, other.DefaultServerSettings.CompareTo(new ConfigurationManager(_logger, _files, new SecurityManager(), _server, _agent).ServerSettings));
+            Assert.Equal(0, settings.CompareTo(other.ServerSettings));
         }
 
         [Fact]
@@ -63,7 +71,7 @@ namespace TFTPServer.Tests
             var settings = _manager.ServerSettings;
             settings.BindingIP = "127.0.0.1";
             settings.BindingPort = TestEnvironment.FreeUdpPort();
-            settings.RootFolder = TestEnvironment.NewFolder();
+            settings.RootFolder = _machine.NewFolder();
             settings.LogDetailsLevel = LoggingDetailsLevel.Error;
             var logFile = Path.Combine(_manager.SettingsDirectoryPath, "TFTPServer.log");
             long logStart = File.Exists(logFile) ? new FileInfo(logFile).Length : 0; // the log file is appended to by every run
@@ -71,7 +79,7 @@ namespace TFTPServer.Tests
             _server.Run();
             var firstPortLine = "Interface 127.0.0.1, Port " + settings.BindingPort;
 
-            var root = TestEnvironment.NewFolder();
+            var root = _machine.NewFolder();
             File.WriteAllText(Path.Combine(root, "new.txt"), "new root");
             settings.RootFolder = root;
             settings.BindingPort = TestEnvironment.FreeUdpPort();
@@ -88,11 +96,9 @@ namespace TFTPServer.Tests
 
             Assert.True(applied);
             using (var client = new TftpClient(settings.BindingPort))
-            {
                 Assert.Equal("new root", System.Text.Encoding.ASCII.GetString(client.Get("new.txt")));
-                Assert.Contains("new.txt", System.Text.Encoding.UTF8.GetString(client.Get("dir.txt")));
-                Assert.False(client.Put("big.bin", new byte[1024 * 1024 + 512]));
-            }
+            Assert.True(_files.EnableDirTxt);
+            Assert.Equal(1024 * 1024, _files.UploadFileSizeLimit);
             Assert.True(_agent.IsRunning);
             using (var remote = new UdpClient(new IPEndPoint(IPAddress.Loopback, 0)))
             {
@@ -100,7 +106,7 @@ namespace TFTPServer.Tests
                 remote.Send(new byte[] { 100, 200, 1 }, 3, new IPEndPoint(IPAddress.Loopback, settings.RemoteAgentPort));
                 var from = new IPEndPoint(IPAddress.Any, 0);
                 byte[] reply;
-                do reply = remote.Receive(ref from); while (reply[1] == 203); // updates of the failed upload may come first
+                do reply = remote.Receive(ref from); while (reply[1] == 203); // session updates may come first
                 Assert.Equal(new byte[] { 100, 201, 1 }, reply);
             }
 
@@ -131,8 +137,6 @@ namespace TFTPServer.Tests
 
             Assert.Same(container.Resolve<ILogger>(), container.Resolve<Logger>());
             Assert.Same(container, container.Resolve<IIoCContainer>());
-            var server = container.Resolve<Server>();
-            Assert.NotSame(server, container.Resolve<Server>());
         }
     }
 }

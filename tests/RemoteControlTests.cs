@@ -26,8 +26,7 @@ namespace TFTPServer.Tests
         private readonly ConfigurationManager _manager;
         private readonly RemoteManager _remote;
         private readonly List<Tuple<string, object, object>> _received = new List<Tuple<string, object, object>>();
-        private readonly string _settingsFile;
-        private readonly byte[] _savedSettings;
+        private readonly MachineState _machine = new MachineState();
 
         public RemoteControlTests()
         {
@@ -39,11 +38,9 @@ namespace TFTPServer.Tests
             _server = new Server(_files, _logger, new SecurityManager());
             _agent = new Agent(_server, new UdpSocketFactory(), _logger);
             _manager = new ConfigurationManager(_logger, _files, new SecurityManager(), _server, _agent);
-            _settingsFile = Path.Combine(_manager.SettingsDirectoryPath, "TFTPServer.settings");
-            _savedSettings = File.Exists(_settingsFile) ? File.ReadAllBytes(_settingsFile) : null;
             _agent.ConfigurationManager = _manager;
             var settings = _manager.ServerSettings;
-            settings.RootFolder = TestEnvironment.NewFolder();
+            settings.RootFolder = _machine.NewFolder();
             settings.BindingIP = settings.RemoteAgentInterface = "127.0.0.1";
             settings.BindingPort = TestEnvironment.FreeUdpPort();
             settings.RemoteAgentPort = TestEnvironment.FreeUdpPort();
@@ -59,12 +56,17 @@ namespace TFTPServer.Tests
 
         public void Dispose()
         {
-            _remote.Stop();
-            _agent.Stop();
-            _server.Terminate();
-            _logger.EndSaveToFile();
-            if (_savedSettings != null) File.WriteAllBytes(_settingsFile, _savedSettings);
-            else File.Delete(_settingsFile);
+            try
+            {
+                _remote.Stop();
+                _agent.Stop();
+                _server.Terminate();
+                _logger.EndSaveToFile();
+            }
+            finally
+            {
+                _machine.Dispose();
+            }
         }
 
         private void Record(string kind, object key, object data)
@@ -106,7 +108,7 @@ namespace TFTPServer.Tests
         [Fact]
         public void SetCommands_ChangeApplyAndSaveSettings()
         {
-            var root = TestEnvironment.NewFolder();
+            var root = _machine.NewFolder();
             var port = TestEnvironment.FreeUdpPort();
             var range = new IPPermission { StartAddress = IPAddress.Parse("10.0.0.1"), EndAddress = IPAddress.Parse("10.0.0.5"), IsUploadsAllowed = true };
             Confirmed(_remote.StartSession, Commands.CmdStartSession);

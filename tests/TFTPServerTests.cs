@@ -11,7 +11,8 @@ namespace TFTPServer.Tests
 {
     public class TFTPServerTests : IDisposable
     {
-        private readonly string _root = TestEnvironment.NewFolder();
+        private readonly MachineState _machine = new MachineState();
+        private readonly string _root;
         private readonly FileManager _files = new FileManager();
         private readonly SecurityManager _security = new SecurityManager { GlobalPermissions = FileTransferPermissions.DownloadsAndUploads };
         private readonly Server _server;
@@ -19,7 +20,7 @@ namespace TFTPServer.Tests
 
         public TFTPServerTests()
         {
-            _files.RootFolder = _root;
+            _files.RootFolder = _root = _machine.NewFolder();
             _server = new Server(_files, new Logger { IsInformationShown = true }, _security)
             {
                 Interface = IPAddress.Loopback,
@@ -31,7 +32,8 @@ namespace TFTPServer.Tests
 
         public void Dispose()
         {
-            _server.Terminate();
+            try { _server.Terminate(); }
+            finally { _machine.Dispose(); }
         }
 
         private byte[] WriteFile(string name, int length)

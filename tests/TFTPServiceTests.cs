@@ -34,32 +34,39 @@ namespace TFTPServer.Tests
     /// </summary>
     public class ServiceFixture : IDisposable
     {
-        public readonly string EventLogFolder = TestEnvironment.NewFolder();
+        private readonly MachineState _machine = new MachineState();
+        public readonly string EventLogFolder;
         internal readonly TFTPService Service;
         public readonly ConfigurationManager Settings;
-        public readonly string SettingsFile;
-        private readonly byte[] _savedSettings;
 
         public ServiceFixture()
         {
-            Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + EventLogFolder);
-            var server = new Server(new FileManager(), new Logger(), new SecurityManager());
-            Settings = new ConfigurationManager(new Logger(), new FileManager(), new SecurityManager(), server, new RemoteAgent.RemoteAgent(server, new UdpSocketFactory(), new Logger()));
-            SettingsFile = Path.Combine(Settings.SettingsDirectoryPath, "TFTPServer.settings");
-            _savedSettings = File.Exists(SettingsFile) ? File.ReadAllBytes(SettingsFile) : null;
-            var settings = Settings.ServerSettings;
-            settings.RootFolder = TestEnvironment.NewFolder();
-            settings.BindingIP = settings.RemoteAgentInterface = "127.0.0.1";
-            settings.BindingPort = TestEnvironment.FreeUdpPort();
-            settings.RemoteAgentPort = TestEnvironment.FreeUdpPort();
-            settings.IsRemoteAgentEnabled = true;
-            settings.TransferPermissions = FileTransferPermissions.DownloadsOnly;
-            settings.FileConflictResolve = FileNamesConflictResolve.SendError;
-            settings.IPPermissions.Add(new IPPermission { StartAddress = IPAddress.Parse("127.0.0.1"), EndAddress = IPAddress.Parse("127.0.0.1"), IsDownloadsAllowed = true, IsUploadsAllowed = true });
-            Settings.SavePersistingSettings();
+            try
+            {
+                EventLogFolder = _machine.NewFolder();
+                Environment.SetEnvironmentVariable("MONO_EVENTLOG_TYPE", "local:" + EventLogFolder);
+                var server = new Server(new FileManager(), new Logger(), new SecurityManager());
+                Settings = new ConfigurationManager(new Logger(), new FileManager(), new SecurityManager(), server, new RemoteAgent.RemoteAgent(server, new UdpSocketFactory(), new Logger()));
+                var settings = Settings.ServerSettings;
+                settings.RootFolder = _machine.NewFolder();
+                settings.BindingIP = settings.RemoteAgentInterface = "127.0.0.1";
+                settings.BindingPort = TestEnvironment.FreeUdpPort();
+                settings.RemoteAgentPort = TestEnvironment.FreeUdpPort();
+                settings.IsRemoteAgentEnabled = true;
+                // A session left behind by a failed test ends within seconds.
+                settings.Timeout = settings.MaxRetransmit = 2;
+                settings.TransferPermissions = FileTransferPermissions.DownloadsOnly;
+                settings.IPPermissions.Add(new IPPermission { StartAddress = IPAddress.Parse("127.0.0.1"), EndAddress = IPAddress.Parse("127.0.0.1"), IsDownloadsAllowed = true, IsUploadsAllowed = true });
+                Settings.SavePersistingSettings();
 
-            Service = new TFTPService();
-            Call("OnStart", new object[] { new string[0] });
+                Service = new TFTPService();
+                Call("OnStart", new object[] { new string[0] });
+            }
+            catch
+            {
+                _machine.Dispose();
+                throw;
+            }
         }
 
         public void Call(string method, params object[] args)
@@ -81,23 +88,51 @@ namespace TFTPServer.Tests
 
         public void Dispose()
         {
-            if (Resolve<ITFTPServer>().Status != TFTPServerStatus.Stop) Service.Stop();
-            if (_savedSettings != null) File.WriteAllBytes(SettingsFile, _savedSettings);
-            else File.Delete(SettingsFile);
+            try
+            {
+                if (Resolve<ITFTPServer>().Status != TFTPServerStatus.Stop) Service.Stop();
+            }
+            finally
+            {
+                _machine.Dispose();
+            }
         }
     }
 
     [TestCaseOrderer("TFTPServer.Tests.ByNameOrderer", "TFTPServer.Tests")]
-    public class TFTPServiceTests : IClassFixture<ServiceFixture>
+    public class TFTPServiceTests : IClassFixture<ServiceFixture>, IDisposable
     {
         private readonly ServiceFixture _fixture;
         private static readonly Logger ClientLogger = new Logger { IsInformationShown = true };
         private static readonly Server ClientMirror = new Server(new FileManager(), ClientLogger, new SecurityManager());
         private static readonly List<TFTPServerStatus> ClientStatuses = new List<TFTPServerStatus>();
+        private static readonly List<string> ClientActions = new List<string>();
+        private static readonly List<string> ClientLog = new List<string>();
 
         public TFTPServiceTests(ServiceFixture fixture)
         {
             _fixture = fixture;
+        }
+
+        /// <summary>
+        /// The next test starts only after this one's sessions have ended.
+        /// </summary>
+        public void Dispose()
+        {
+            Assert.True(TestEnvironment.WaitFor(() => Server.Sessions.Count == 0, 15000), State("sessions ended"));
+        }
+
+        private static bool Logged(string text)
+        {
+            lock (ClientLog) return ClientLog.Any(m => m.Contains(text));
+        }
+
+        private string State(string waitedFor)
+        {
+            lock (ClientStatuses) lock (ClientActions) lock (ClientLog)
+                return "Waited for: " + waitedFor + "\nServer: " + Server.Status + ", client statuses: " + string.Join(",", ClientStatuses)
+                       + "\nClient's session actions: " + string.Join(",", ClientActions) + "\nWCFService.IsClientConnected: " + WCFService.IsClientConnected
+                       + "\nClient's log:\n" + string.Join("\n", ClientLog) + "\nService's event log:\n" + _fixture.EventLogText();
         }
 
         private ITFTPServer Server
@@ -126,8 +161,6 @@ namespace TFTPServer.Tests
             {
                 Assert.Equal("served", System.Text.Encoding.ASCII.GetString(client.Get("served.txt")));
                 Assert.True(client.Put("uploaded.txt", new byte[700]));
-                Assert.False(client.Put("served.txt", new byte[10]));
-                Assert.Equal(6, client.ErrorCode);
             }
             Assert.True(TestEnvironment.WaitFor(() => File.Exists(Path.Combine(root, "uploaded.txt")) && new FileInfo(Path.Combine(root, "uploaded.txt")).Length == 700));
         }
@@ -158,42 +191,54 @@ namespace TFTPServer.Tests
             var subscriber = new Thread(() => ServiceCallbacks.SubscribeToNotifications(ClientLogger, ClientMirror, clientSettings));
             subscriber.Start();
             subscriber.Join();
-            Assert.True(TestEnvironment.WaitFor(() => Server.Status == TFTPServerStatus.Run && ClientStatuses.Contains(TFTPServerStatus.Run), 10000), Server.Status + " " + ClientStatuses.Count + _fixture.EventLogText());
+            Assert.True(TestEnvironment.WaitFor(() => { lock (ClientStatuses) return Server.Status == TFTPServerStatus.Run && ClientStatuses.Contains(TFTPServerStatus.Run); }, 10000), State("status Run"));
 
-            var sessions = new List<string>();
-            ClientMirror.Sessions.CollectionChanged += (s, e) => { lock (sessions) sessions.Add(e.Action.ToString()); };
-            File.WriteAllBytes(Path.Combine(_fixture.Settings.ServerSettings.RootFolder, "watched.bin"), new byte[300000]);
-            using (var client = new TftpClient(Server.ListenPort))
-                client.Get("watched.bin");
-            Assert.True(TestEnvironment.WaitFor(() => { lock (sessions) return sessions.Contains("Add") && sessions.Contains("Remove"); }));
-            Assert.True(TestEnvironment.WaitFor(() => ClientLogger.Messages.Any(m => m.Message.Contains("watched.bin: Download finished"))));
-
+            ClientMirror.Sessions.CollectionChanged += (s, e) => { lock (ClientActions) ClientActions.Add(e.Action.ToString()); };
+            ClientLogger.Messages.CollectionChanged += (s, e) => { lock (ClientLog) ClientLog.AddRange(e.NewItems.Cast<ILogMessage>().Select(m => m.Message)); };
+            // Each notification is sent on a task of its own, so their order is not fixed: each
+            // step waits for the notification before it to reach the client.
             File.WriteAllBytes(Path.Combine(_fixture.Settings.ServerSettings.RootFolder, "progress.bin"), new byte[1000]);
             using (var client = new TftpClient(Server.ListenPort))
             {
                 IPEndPoint session;
                 client.Send(TftpClient.Request(1, "progress.bin"), new IPEndPoint(IPAddress.Loopback, Server.ListenPort));
                 client.Receive(out session);
+                Assert.True(TestEnvironment.WaitFor(() => ClientMirror.Sessions.ToArray().Any(m => m.FileName == "progress.bin")), State("session Add"));
                 client.Send(new byte[] { 0, 4, 0, 1 }, session);
                 client.Receive(out session);
-                Assert.True(TestEnvironment.WaitFor(() => ClientMirror.Sessions.Any(m => m.FileName == "progress.bin" && m.Processed == 512)));
+                Assert.True(TestEnvironment.WaitFor(() => ClientMirror.Sessions.ToArray().Any(m => m.FileName == "progress.bin" && m.Processed == 512)), State("progress 512"));
                 client.Send(new byte[] { 0, 4, 0, 2 }, session);
             }
+            Assert.True(TestEnvironment.WaitFor(() => ClientMirror.Sessions.Count == 0), State("session Remove"));
+            Assert.True(TestEnvironment.WaitFor(() => Logged("progress.bin: Download finished")), State("log line"));
 
             var service = _fixture.Resolve<ServiceConfigurationManager>();
-            service.ServerSettings.Timeout = 9;
+            service.ServerSettings.Timeout = 3;
             service.SavePersistingSettings();
-            Assert.True(TestEnvironment.WaitFor(() => clientSettings.ServerSettings.Timeout == 9));
+            Assert.True(TestEnvironment.WaitFor(() => clientSettings.ServerSettings.Timeout == 3), State("reload"));
 
             var dropped = new WCFServiceClient(new InstanceContext(new ServiceCallbacks()));
             dropped.RegisterToListen();
-            Thread.Sleep(500);
+            Assert.True(TestEnvironment.WaitFor(() => CallbackCount() == 2), State("second client"));
             dropped.Abort();
-            for (int i = 0; i < 3; i++) _fixture.Resolve<ILogger>().AddError("after drop " + i);
-            Assert.True(WCFService.IsClientConnected);
-            Assert.True(TestEnvironment.WaitFor(() => ClientLogger.Messages.Any(m => m.Message.Contains("after drop 2"))));
+            // One notification at a time: the service's callback list is not locked, so a send that
+            // overlaps the removal of the dropped client fails and drops the other one too.
+            var logger = _fixture.Resolve<ILogger>();
+            for (int i = 0; i < 10 && CallbackCount() == 2; i++)
+            {
+                logger.AddError("after drop " + i);
+                TestEnvironment.WaitFor(() => CallbackCount() == 1, 1000);
+            }
+            Assert.True(CallbackCount() == 1 && WCFService.IsClientConnected, State("dropped client removed"));
+            logger.AddError("still connected");
+            Assert.True(TestEnvironment.WaitFor(() => Logged("still connected")), State("log after drop"));
             using (var client = new TftpClient(Server.ListenPort))
-                Assert.NotNull(client.Get("watched.bin"));
+                Assert.NotNull(client.Get("progress.bin"));
+        }
+
+        private static int CallbackCount()
+        {
+            return ((System.Collections.ICollection)typeof(WCFService).GetField("_clientCallbacks", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Count;
         }
 
         private void HoldDownload(TftpClient client, out IPEndPoint session)

@@ -21,8 +21,9 @@ namespace TFTPServer.Foundation.Definitions
             IsUploadsAllowed = permission.IsUploadsAllowed;
         }
 
-        public IPAddress StartAddress { get; set; }
-        public IPAddress EndAddress { get; set; }
+        // A new permission starts with an address, which the panel's address converter needs.
+        public IPAddress StartAddress { get; set; } = IPAddress.Parse("0.0.0.0");
+        public IPAddress EndAddress { get; set; } = IPAddress.Parse("0.0.0.0");
         public bool IsDownloadsAllowed { get; set; }
         public bool IsUploadsAllowed { get; set; }
 

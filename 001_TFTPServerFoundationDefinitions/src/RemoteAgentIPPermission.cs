@@ -9,8 +9,9 @@ namespace TFTPServer.Foundation.Definitions
     [Serializable]
     public class RemoteAgentIPPermission : IIPPermission, ICloneable, IComparable
     {
-        public IPAddress StartAddress { get; set; }
-        public IPAddress EndAddress { get; set; }
+        // A new permission starts with an address, which the panel's address converter needs.
+        public IPAddress StartAddress { get; set; } = IPAddress.Parse("0.0.0.0");
+        public IPAddress EndAddress { get; set; } = IPAddress.Parse("0.0.0.0");
 
         public object Clone()
         {

@@ -781,6 +781,7 @@ namespace TFTPServer.InfrastructureServices
 
                 result = _remoteAgentPort.CompareTo(compareWithSettings.RemoteAgentPort);
                 if (result != 0) return result;
+                if (_remoteAgentIPPermissions.Count != compareWithSettings.RemoteAgentIPPermissions.Count) return -1;
                 result = _remoteAgentIPPermissions.SelectMany(p => compareWithSettings.RemoteAgentIPPermissions, (p, p1) => new { p, p1 }).Where(e => e.p.CompareTo(e.p1) != 0).Select(e => e.p).Count() == 0 ? 0 : -1;
                 if (result != 0) return result;
 

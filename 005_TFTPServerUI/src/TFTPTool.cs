@@ -75,6 +75,7 @@ namespace TFTPServer.UI
 				// Settings are loaded and applied before the views and view model are resolved, so
 				// those objects see the persisted configuration.
 				configManager.LoadPersistingSettings();
+				configManager.ServerSettings.IsServiceInstalled = isServiceInstalled;
 				configManager.ApplySettings();
 
 				var logger = _container.Resolve<ILogger>();

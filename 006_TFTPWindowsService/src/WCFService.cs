@@ -141,7 +141,16 @@ namespace TFTPWindowsService
 
                 // The callback channel comes from the current operation context, so this only
                 // works inside a WCF call.
-                ClientCallback clientCallback = new ClientCallback(eventLog.Source, eventLog.Log, OperationContext.Current.GetCallbackChannel<IClientCallback>());
+                IClientCallback callback = OperationContext.Current.GetCallbackChannel<IClientCallback>();
+                // Mono hands the callback channel over unopened and opens it on its first call, so
+                // the concurrent first notifications race to open it and all but one fail. It is
+                // opened here, before any notification can use it.
+                var channel = (ICommunicationObject)callback;
+                if (channel.State == CommunicationState.Created)
+                {
+                    channel.Open();
+                }
+                ClientCallback clientCallback = new ClientCallback(eventLog.Source, eventLog.Log, callback);
 
                 _clientCallbacks.Add(clientCallback);
 

@@ -14,25 +14,29 @@ namespace PanelHost
     /// </summary>
     public static class Program
     {
+        // The messenger holds its recipients weakly: the host keeps the tool for the life of the
+        // program, and registers its own handlers with keepTargetAlive.
+        private static TFTPTool _tool;
+
         [STAThread]
         public static void Main()
         {
             var application = new Application();
             DispatcherHelper.Initialize();
-            var tool = new TFTPTool(IoCContainer.Instance);
-            var window = new Window { Title = tool.ToolName, Content = tool.Start(), SizeToContent = SizeToContent.WidthAndHeight };
+            _tool = new TFTPTool(IoCContainer.Instance);
+            var window = new Window { Title = _tool.ToolName, Content = _tool.Start(), SizeToContent = SizeToContent.WidthAndHeight };
 
             Messenger.Default.Register<ShowWindowMessage>(window, message =>
             {
                 window.Show();
                 window.Activate();
-            });
-            Messenger.Default.Register<HideWindowMessage>(window, message => window.Hide());
+            }, true);
+            Messenger.Default.Register<HideWindowMessage>(window, message => window.Hide(), true);
             Messenger.Default.Register<WireClosingCommandMessage>(window, message => window.Closing += (sender, e) =>
             {
                 e.Cancel = true;
                 message.Command.Execute(null);
-            });
+            }, true);
 
             application.Run(window);
         }

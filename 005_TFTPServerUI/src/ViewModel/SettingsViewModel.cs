@@ -31,6 +31,7 @@ namespace TFTPServer.UI.ViewModel
 		private readonly ILogger _logger;
 		private readonly IMessageBoxService _messageBoxService;
 		private readonly ITFTPServer _tftpServer;
+		private readonly IRemoteAgent _agent;
 		/// <summary>
 		/// Built once and reused so each change notification does not rebuild the event args from
 		/// the expression.
@@ -69,7 +70,8 @@ namespace TFTPServer.UI.ViewModel
 								 ISettingsView view,
 								 ILogger logger,
 								 IMessageBoxService messageBoxService,
-								 ITFTPServer tftpServer)
+								 ITFTPServer tftpServer,
+								 IRemoteAgent agent)
 		{
 			_configurationManager = configurationManager;
 			_view = view;
@@ -77,6 +79,7 @@ namespace TFTPServer.UI.ViewModel
 			_logger = logger;
 			_messageBoxService = messageBoxService;
 			_tftpServer = tftpServer;
+			_agent = agent;
 		}
 
 		/// <summary>
@@ -424,6 +427,11 @@ namespace TFTPServer.UI.ViewModel
 			bool result = false;
 			try
 			{
+				// The service binds the TFTP port, the agent's port and the log file, so this
+				// process releases them first, as uninstall does.
+				_tftpServer.Terminate();
+				_agent.Stop();
+				_logger.EndSaveToFile();
 				ServiceManager.InstallService();
 				result = true;
 			}
