@@ -90,7 +90,8 @@ namespace TFTPServer.Tests
         {
             try
             {
-                if (Resolve<ITFTPServer>().Status != TFTPServerStatus.Stop) Service.Stop();
+                // OnStop ends the log file, so a service that has not stopped yet still writes it.
+                if (Resolve<ILogger>().IsSaveToFile) Service.Stop();
             }
             finally
             {

@@ -141,16 +141,11 @@ namespace TFTPWindowsService
 
                 // The callback channel comes from the current operation context, so this only
                 // works inside a WCF call.
-                IClientCallback callback = OperationContext.Current.GetCallbackChannel<IClientCallback>();
-                // Mono hands the callback channel over unopened and opens it on its first call, so
-                // the concurrent first notifications race to open it and all but one fail. It is
-                // opened here, before any notification can use it.
-                var channel = (ICommunicationObject)callback;
-                if (channel.State == CommunicationState.Created)
-                {
-                    channel.Open();
-                }
-                ClientCallback clientCallback = new ClientCallback(eventLog.Source, eventLog.Log, callback);
+                ClientCallback clientCallback = new ClientCallback(eventLog.Source, eventLog.Log, OperationContext.Current.GetCallbackChannel<IClientCallback>());
+                // Mono opens a callback channel on its first call, and concurrent first calls race
+                // to open it and fail. So the new client gets one call, a settings reload, before
+                // it is listed and notifications can reach it from several threads at once.
+                clientCallback.SendReloadSettings();
 
                 _clientCallbacks.Add(clientCallback);
 
