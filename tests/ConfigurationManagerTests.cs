@@ -97,6 +97,8 @@ namespace TFTPServer.Tests
             Assert.True(applied);
             using (var client = new TftpClient(settings.BindingPort))
                 Assert.Equal("new root", System.Text.Encoding.ASCII.GetString(client.Get("new.txt")));
+            // The session logs its end after the client has its last block.
+            Assert.True(TestEnvironment.WaitFor(() => _logger.Messages.ToArray().Any(m => m.Message.Contains("new.txt: Download finished"))));
             Assert.True(_files.EnableDirTxt);
             Assert.Equal(1024 * 1024, _files.UploadFileSizeLimit);
             Assert.True(_agent.IsRunning);
