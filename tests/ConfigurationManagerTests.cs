@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using TFTPServer.Foundation.Definitions;
 using TFTPServer.InfrastructureServices;
 using TFTPServer.NetworkOperationsManager;
@@ -90,6 +91,8 @@ namespace TFTPServer.Tests
             settings.IsRemoteAgentEnabled = true;
             settings.RemoteAgentInterface = "127.0.0.1";
             settings.RemoteAgentPort = TestEnvironment.FreeUdpPort();
+            var finished = new ManualResetEventSlim();
+            _logger.Messages.CollectionChanged += (s, e) => { if (((ILogMessage)e.NewItems[0]).Message.Contains("new.txt: Download finished")) finished.Set(); };
             bool applied = false;
             _manager.NewSettingsApplied += (s, e) => applied = true;
             _manager.ApplySettings();
@@ -98,7 +101,7 @@ namespace TFTPServer.Tests
             using (var client = new TftpClient(settings.BindingPort))
                 Assert.Equal("new root", System.Text.Encoding.ASCII.GetString(client.Get("new.txt")));
             // The session logs its end after the client has its last block.
-            Assert.True(TestEnvironment.WaitFor(() => _logger.Messages.ToArray().Any(m => m.Message.Contains("new.txt: Download finished"))));
+            Assert.True(finished.Wait(5000));
             Assert.True(_files.EnableDirTxt);
             Assert.Equal(1024 * 1024, _files.UploadFileSizeLimit);
             Assert.True(_agent.IsRunning);

@@ -38,6 +38,7 @@ namespace TFTPServer.Tests
         public readonly string EventLogFolder;
         internal readonly TFTPService Service;
         public readonly ConfigurationManager Settings;
+        public readonly List<string> ServiceLog = new List<string>();
 
         public ServiceFixture()
         {
@@ -61,6 +62,7 @@ namespace TFTPServer.Tests
 
                 Service = new TFTPService();
                 Call("OnStart", new object[] { new string[0] });
+                Resolve<ILogger>().Messages.CollectionChanged += (s, e) => { lock (ServiceLog) ServiceLog.AddRange(e.NewItems.Cast<ILogMessage>().Select(m => m.Message)); };
             }
             catch
             {
@@ -104,22 +106,26 @@ namespace TFTPServer.Tests
     public class TFTPServiceTests : IClassFixture<ServiceFixture>, IDisposable
     {
         private readonly ServiceFixture _fixture;
+        private readonly ITestOutputHelper _output;
         private static readonly Logger ClientLogger = new Logger { IsInformationShown = true };
         private static readonly Server ClientMirror = new Server(new FileManager(), ClientLogger, new SecurityManager());
         private static readonly List<TFTPServerStatus> ClientStatuses = new List<TFTPServerStatus>();
         private static readonly List<string> ClientActions = new List<string>();
         private static readonly List<string> ClientLog = new List<string>();
 
-        public TFTPServiceTests(ServiceFixture fixture)
+        public TFTPServiceTests(ServiceFixture fixture, ITestOutputHelper output)
         {
             _fixture = fixture;
+            _output = output;
         }
 
         /// <summary>
-        /// The next test starts only after this one's sessions have ended.
+        /// Shows the state with a failed test's output. The next test starts only after this one's
+        /// sessions have ended.
         /// </summary>
         public void Dispose()
         {
+            _output.WriteLine(State("the end of the test"));
             Assert.True(TestEnvironment.WaitFor(() => Server.Sessions.Count == 0, 15000), State("sessions ended"));
         }
 
@@ -130,10 +136,11 @@ namespace TFTPServer.Tests
 
         private string State(string waitedFor)
         {
-            lock (ClientStatuses) lock (ClientActions) lock (ClientLog)
-                return "Waited for: " + waitedFor + "\nServer: " + Server.Status + ", client statuses: " + string.Join(",", ClientStatuses)
+            lock (ClientStatuses) lock (ClientActions) lock (ClientLog) lock (_fixture.ServiceLog)
+                return "Waited for: " + waitedFor + "\nServer: " + Server.Status + " on port " + Server.ListenPort + ", client statuses: " + string.Join(",", ClientStatuses)
                        + "\nClient's session actions: " + string.Join(",", ClientActions) + "\nWCFService.IsClientConnected: " + WCFService.IsClientConnected
-                       + "\nClient's log:\n" + string.Join("\n", ClientLog) + "\nService's event log:\n" + _fixture.EventLogText();
+                       + "\nClient's log:\n" + string.Join("\n", ClientLog) + "\nService's log:\n" + string.Join("\n", _fixture.ServiceLog)
+                       + "\nService's event log:\n" + _fixture.EventLogText();
         }
 
         private ITFTPServer Server

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using TFTPServer.Foundation.Definitions;
 using TFTPServer.InfrastructureServices;
@@ -65,6 +66,10 @@ namespace TFTPWindowsService
         #endregion
 
         #region [PRIVATE METHODS...]
+        // Mono raises a watcher's events on several threads at once; one at a time, a save's
+        // further events find its write time already handled instead of loading and applying the
+        // same settings object concurrently.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         private void ConfigurationFileChanged(object sender, FileSystemEventArgs e)
         {
             FileInfo fileInfo = new FileInfo(e.FullPath);
