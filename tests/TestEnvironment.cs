@@ -64,16 +64,22 @@ namespace TFTPServer.Tests
 
         public void Dispose()
         {
-            foreach (var folder in _folders)
-                if (Directory.Exists(folder)) Directory.Delete(folder, true);
-            if (!_settingsFolderExisted)
+            try
             {
-                if (Directory.Exists(SettingsFolder)) Directory.Delete(SettingsFolder, true);
-                return;
+                if (!_settingsFolderExisted)
+                {
+                    if (Directory.Exists(SettingsFolder)) Directory.Delete(SettingsFolder, true);
+                    return;
+                }
+                foreach (var file in _files)
+                    if (file.Value != null) File.WriteAllBytes(file.Key, file.Value);
+                    else File.Delete(file.Key);
             }
-            foreach (var file in _files)
-                if (file.Value != null) File.WriteAllBytes(file.Key, file.Value);
-                else File.Delete(file.Key);
+            finally
+            {
+                foreach (var folder in _folders)
+                    if (Directory.Exists(folder)) Directory.Delete(folder, true);
+            }
         }
     }
 }
