@@ -62,13 +62,18 @@ namespace TFTPServer.Tests
 
                 Service = new TFTPService();
                 Call("OnStart", new object[] { new string[0] });
-                Resolve<ILogger>().Messages.CollectionChanged += (s, e) => { lock (ServiceLog) ServiceLog.AddRange(e.NewItems.Cast<ILogMessage>().Select(m => m.Message)); };
+                RecordLog(Resolve<ILogger>(), ServiceLog);
             }
             catch
             {
                 _machine.Dispose();
                 throw;
             }
+        }
+
+        public static void RecordLog(ILogger logger, List<string> lines)
+        {
+            logger.Messages.CollectionChanged += (s, e) => { lock (lines) lines.AddRange(e.NewItems.Cast<ILogMessage>().Select(m => m.Message)); };
         }
 
         public void Call(string method, params object[] args)
@@ -111,6 +116,7 @@ namespace TFTPServer.Tests
         private static readonly Server ClientMirror = new Server(new FileManager(), ClientLogger, new SecurityManager());
         private static readonly List<TFTPServerStatus> ClientStatuses = new List<TFTPServerStatus>();
         private static readonly List<string> ClientActions = new List<string>();
+        private static readonly List<ITFTPSession> ClientSessions = new List<ITFTPSession>();
         private static readonly List<string> ClientLog = new List<string>();
 
         public TFTPServiceTests(ServiceFixture fixture, ITestOutputHelper output)
@@ -127,6 +133,11 @@ namespace TFTPServer.Tests
         {
             _output.WriteLine(State("the end of the test"));
             Assert.True(TestEnvironment.WaitFor(() => Server.Sessions.Count == 0, 15000), State("sessions ended"));
+        }
+
+        private static bool ClientHas(Func<ITFTPSession, bool> session)
+        {
+            lock (ClientActions) return ClientSessions.Any(session);
         }
 
         private static bool Logged(string text)
@@ -201,8 +212,15 @@ namespace TFTPServer.Tests
             subscriber.Join();
             Assert.True(TestEnvironment.WaitFor(() => { lock (ClientStatuses) return Server.Status == TFTPServerStatus.Run && ClientStatuses.Contains(TFTPServerStatus.Run); }, 10000), State("status Run"));
 
-            ClientMirror.Sessions.CollectionChanged += (s, e) => { lock (ClientActions) ClientActions.Add(e.Action.ToString()); };
-            ClientLogger.Messages.CollectionChanged += (s, e) => { lock (ClientLog) ClientLog.AddRange(e.NewItems.Cast<ILogMessage>().Select(m => m.Message)); };
+            ClientMirror.Sessions.CollectionChanged += (s, e) =>
+            {
+                lock (ClientActions)
+                {
+                    ClientActions.Add(e.Action.ToString());
+                    if (e.NewItems != null) ClientSessions.AddRange(e.NewItems.Cast<ITFTPSession>());
+                }
+            };
+            ServiceFixture.RecordLog(ClientLogger, ClientLog);
             // Each notification is sent on a task of its own, so their order is not fixed: each
             // step waits for the notification before it to reach the client.
             File.WriteAllBytes(Path.Combine(_fixture.Settings.ServerSettings.RootFolder, "progress.bin"), new byte[1000]);
@@ -211,10 +229,10 @@ namespace TFTPServer.Tests
                 IPEndPoint session;
                 client.Send(TftpClient.Request(1, "progress.bin"), new IPEndPoint(IPAddress.Loopback, Server.ListenPort));
                 client.Receive(out session);
-                Assert.True(TestEnvironment.WaitFor(() => ClientMirror.Sessions.ToArray().Any(m => m.FileName == "progress.bin")), State("session Add"));
+                Assert.True(TestEnvironment.WaitFor(() => ClientHas(m => m.FileName == "progress.bin")), State("session Add"));
                 client.Send(new byte[] { 0, 4, 0, 1 }, session);
                 client.Receive(out session);
-                Assert.True(TestEnvironment.WaitFor(() => ClientMirror.Sessions.ToArray().Any(m => m.FileName == "progress.bin" && m.Processed == 512)), State("progress 512"));
+                Assert.True(TestEnvironment.WaitFor(() => ClientHas(m => m.FileName == "progress.bin" && m.Processed == 512)), State("progress 512"));
                 client.Send(new byte[] { 0, 4, 0, 2 }, session);
             }
             Assert.True(TestEnvironment.WaitFor(() => ClientMirror.Sessions.Count == 0), State("session Remove"));
