@@ -30,6 +30,8 @@ namespace NotifyIcon
             _icon.MouseUp += (s, e) =>
             {
                 if (e.Button != System.Windows.Forms.MouseButtons.Right || ContextMenu == null) return;
+                // A menu opened by hand takes its DataContext from its placement target.
+                ContextMenu.PlacementTarget = this;
                 ContextMenu.Placement = PlacementMode.MousePoint;
                 ContextMenu.IsOpen = true;
             };

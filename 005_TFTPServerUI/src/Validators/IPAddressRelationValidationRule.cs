@@ -1,9 +1,12 @@
 namespace TFTPServer.UI.Validators
 {
     using System;
+    using System.Linq;
     using System.Net;
     using System.Windows.Controls;
     using System.Windows.Data;
+
+    using TFTPServer.Foundation.Definitions;
 
     /// <summary>
     /// Checks a start/end address pair in a BindingGroup. Both must match ipRegex and start must
@@ -25,10 +28,11 @@ namespace TFTPServer.UI.Validators
             {
                 bool startAddressFound, endAdrressFound;
                 object startAddress, endAddress;
-                // Both values are read from the second item, so the group must hold at least two
-                // items and the second must carry StartAddress and EndAddress.
-                startAddressFound = parent.TryGetValue(parent.Items[1], "StartAddress", out startAddress);
-                endAdrressFound = parent.TryGetValue(parent.Items[1], "EndAddress", out endAddress);
+                // Both values are read from the group's item that is the permission, which must
+                // carry StartAddress and EndAddress.
+                object permission = parent.Items.OfType<IIPPermission>().FirstOrDefault();
+                startAddressFound = parent.TryGetValue(permission, "StartAddress", out startAddress);
+                endAdrressFound = parent.TryGetValue(permission, "EndAddress", out endAddress);
 
                 if (!startAddressFound || !endAdrressFound)
                 {
