@@ -53,7 +53,9 @@ namespace TFTPServer.Tests
             settings.RootFolder = _machine.NewFolder();
             settings.FileConflictResolve = FileNamesConflictResolve.SendError;
             settings.IPPermissions.Add(new IPPermission { StartAddress = IPAddress.Parse("10.0.0.1"), EndAddress = IPAddress.Parse("10.0.0.9"), IsDownloadsAllowed = true });
+            settings.IPPermissions.Add(new IPPermission { StartAddress = IPAddress.Parse("10.0.1.1"), EndAddress = IPAddress.Parse("10.0.1.9") });
             settings.RemoteAgentIPPermissions.Add(new RemoteAgentIPPermission { StartAddress = IPAddress.Parse("127.0.0.1"), EndAddress = IPAddress.Parse("127.0.0.2") });
+            settings.RemoteAgentIPPermissions.Add(new RemoteAgentIPPermission { StartAddress = IPAddress.Parse("127.0.0.5"), EndAddress = IPAddress.Parse("127.0.0.6") });
             _manager.SavePersistingSettings(_fileName);
 
             var other = new ConfigurationManager(_logger, _files, new SecurityManager(), _server, _agent);
@@ -64,6 +66,8 @@ namespace TFTPServer.Tests
 
             other.LoadPersistingSettings("missing-" + _fileName);
             Assert.Equal(0, settings.CompareTo(other.ServerSettings));
+            other.ServerSettings.RemoteAgentIPPermissions[1].EndAddress = IPAddress.Parse("127.0.0.7");
+            Assert.NotEqual(0, settings.CompareTo(other.ServerSettings));
         }
 
         [Fact]

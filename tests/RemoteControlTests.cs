@@ -108,7 +108,7 @@ namespace TFTPServer.Tests
         [Fact]
         public void SetCommands_ChangeApplyAndSaveSettings()
         {
-            var root = _machine.NewFolder();
+            var root = Directory.CreateDirectory(Path.Combine(_machine.NewFolder(), "r\u00e9pertoire")).FullName;
             var port = TestEnvironment.FreeUdpPort();
             var range = new IPPermission { StartAddress = IPAddress.Parse("10.0.0.1"), EndAddress = IPAddress.Parse("10.0.0.5"), IsUploadsAllowed = true };
             Confirmed(_remote.StartSession, Commands.CmdStartSession);

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Text;
 using TFTPServer.Foundation.Definitions;
 using TFTPServer.InfrastructureServices;
 using Xunit;
@@ -62,6 +63,13 @@ namespace TFTPServer.Tests
                 Assert.Equal("5000", client.Oack["tsize"]);
                 Assert.Equal("3", client.Oack["timeout"]);
             }
+            // The mode and the option names are case-insensitive; only the options asked for are acknowledged.
+            using (var client = new TftpClient(_port))
+            {
+                IPEndPoint session;
+                client.Send(Encoding.ASCII.GetBytes("\0\u0001opt.bin\0OCTET\0TSIZE\00\0"), new IPEndPoint(IPAddress.Loopback, _port));
+                Assert.Equal("\0\u0006tsize\05000\0", Encoding.ASCII.GetString(client.Receive(out session)));
+            }
         }
 
         [Fact]
@@ -116,6 +124,22 @@ namespace TFTPServer.Tests
                 Assert.False(client.Put("large.bin", TestEnvironment.RandomBytes(3000)));
                 Assert.Equal(8, client.ErrorCode);
             }
+        }
+
+        [Fact]
+        public void Upload_OnFullDisk_FailsSession()
+        {
+            // /dev/full refuses every write with "no space left on device".
+            System.Diagnostics.Process.Start("ln", "-s /dev/full " + Path.Combine(_root, "full.bin")).WaitForExit();
+            ITFTPSession session = null;
+            _server.Sessions.CollectionChanged += (s, e) => session = session ?? (ITFTPSession)e.NewItems[0];
+            using (var client = new TftpClient(_port))
+            {
+                Assert.False(client.Put("full.bin", TestEnvironment.RandomBytes(20 * 512)));
+                Assert.Equal(3, client.ErrorCode);
+            }
+            Assert.True(TestEnvironment.WaitFor(() => _server.Sessions.Count == 0));
+            Assert.Equal(TFTPSessionStatus.Error, session.Status);
         }
 
         [Fact]
@@ -176,6 +200,8 @@ namespace TFTPServer.Tests
                 IPEndPoint session;
                 StartDownload(client, out session);
                 _server.Stop();
+                Assert.Equal(TFTPServerStatus.PendingStop, _server.Status);
+                _server.Restart();
                 Assert.Equal(TFTPServerStatus.PendingStop, _server.Status);
                 client.Send(new byte[] { 0, 4, 0, 1 }, session);
                 Assert.True(TestEnvironment.WaitFor(() => _server.Status == TFTPServerStatus.Stop));

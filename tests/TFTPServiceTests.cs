@@ -247,8 +247,7 @@ namespace TFTPServer.Tests
             dropped.RegisterToListen();
             Assert.True(TestEnvironment.WaitFor(() => CallbackCount() == 2), State("second client"));
             dropped.Abort();
-            // One notification at a time: the service's callback list is not locked, so a send that
-            // overlaps the removal of the dropped client fails and drops the other one too.
+            // One notification at a time, until a send to the dropped client fails and removes it.
             var logger = _fixture.Resolve<ILogger>();
             for (int i = 0; i < 10 && CallbackCount() == 2; i++)
             {
@@ -309,6 +308,17 @@ namespace TFTPServer.Tests
             Assert.False(_fixture.Resolve<IRemoteAgent>().IsRunning);
             Assert.True(TestEnvironment.WaitFor(() => { lock (ClientStatuses) return ClientStatuses.Last() == TFTPServerStatus.Stop; }));
             Assert.Contains("WCF service stoped", _fixture.EventLogText());
+        }
+
+        [Fact]
+        public void Job7_SoftStopWithoutSessions_StopsServiceAtOnce()
+        {
+            // Started again after Job6's stop, without the WCF channel, which closes for good.
+            _fixture.Call("OnStart", new object[] { new string[0] });
+            Assert.Equal(TFTPServerStatus.Run, Server.Status);
+            _fixture.Call("OnCustomCommand", 128);
+            Assert.False(_fixture.Resolve<ILogger>().IsSaveToFile);
+            Assert.Equal(TFTPServerStatus.Stop, Server.Status);
         }
     }
 }

@@ -114,19 +114,19 @@ namespace TFTPServer.InfrastructureServices
 
                 string fullFileName = GetFullFileName(fileName);
                 bool fileExists = File.Exists(fullFileName);
-                // Only the OverwriteWith mode moves the existing file aside before the new one is
+                // Only the RenameFile mode moves the existing file aside before the new one is
                 // created.
-                bool overwriteWith = fileExists && ConflictResolvingWay == FileNamesConflictResolve.OverwriteWith;
+                bool overwriteWith = fileExists && ConflictResolvingWay == FileNamesConflictResolve.RenameFile;
 
                 if (overwriteWith)
                 {
                     RenameExistingFile(fullFileName);
                 }
 
-                // An existing file is refused only under OverwriteCurrent; every other mode,
-                // including the default RenameOld, truncates it through FileMode.Create.
+                // An existing file is refused only under SendError; OverwriteFile, the default,
+                // truncates it through FileMode.Create.
                 bool createFile = !fileExists
-                                  || ConflictResolvingWay != FileNamesConflictResolve.OverwriteCurrent;
+                                  || ConflictResolvingWay != FileNamesConflictResolve.SendError;
 
                 if (createFile)
                 {
@@ -166,8 +166,8 @@ namespace TFTPServer.InfrastructureServices
         public FileManager()
         {
             // The default mode; the checks in GetFileStreamForWrite treat it the same as any mode
-            // other than OverwriteWith and OverwriteCurrent.
-            ConflictResolvingWay = FileNamesConflictResolve.RenameOld;
+            // other than RenameFile and SendError.
+            ConflictResolvingWay = FileNamesConflictResolve.OverwriteFile;
         }
 
         /// <summary>

@@ -137,7 +137,16 @@ namespace TFTPServer.InfrastructureServices
             {
                 Trace.TraceError(ex.Message);
                 // After one failed write, file logging stops until StartSaveToFile is called
-                // again.
+                // again; the writer is closed so the file is not held open.
+                try
+                {
+                    this._streamWriter.Close();
+                }
+                catch (Exception closeError)
+                {
+                    Trace.TraceError(closeError.Message);
+                }
+
                 this._streamWriter = null;
             }
         }
@@ -173,10 +182,14 @@ namespace TFTPServer.InfrastructureServices
         ///</summary>
         public void EndSaveToFile()
         {
-            if (this._streamWriter != null)
+            // Under the messages' lock, so the writer is not closed while a message is written.
+            lock (this._locker)
             {
-                this._streamWriter.Close();
-                this._streamWriter = null;
+                if (this._streamWriter != null)
+                {
+                    this._streamWriter.Close();
+                    this._streamWriter = null;
+                }
             }
         }
 

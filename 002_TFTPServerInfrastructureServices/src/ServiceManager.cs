@@ -254,11 +254,12 @@ namespace TFTPServer.InfrastructureServices
         /// <remarks>If attempt to start the service was failed than exception is raised.</remarks>
         private static void TryToStartServer()
         {
-            ServiceController controller = new ServiceController(ServiceManager.ServiceName);
-
-            // Start throws InvalidOperationException if the service cannot be started; this method
-            // does not wait for the service to reach the running state.
-            controller.Start();
+            using (ServiceController controller = new ServiceController(ServiceManager.ServiceName))
+            {
+                // Start throws InvalidOperationException if the service cannot be started; this
+                // method does not wait for the service to reach the running state.
+                controller.Start();
+            }
         }
     }
 }

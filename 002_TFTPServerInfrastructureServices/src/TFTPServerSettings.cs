@@ -768,10 +768,10 @@ namespace TFTPServer.InfrastructureServices
 
                 result = _uploadLimitSize.CompareTo(compareWithSettings.UploadLimitSize);
                 if (result != 0) return result;
-                // The permission lists are only compared element-wise once their counts are known
-                // to match.
+                // The permission lists are only compared element-wise, entry against entry at the
+                // same position, once their counts are known to match.
                 if (_ipPermissions.Count != compareWithSettings.IPPermissions.Count) return -1;
-                result = _ipPermissions.SelectMany(p => compareWithSettings.IPPermissions, (p, p1) => new { p, p1 }).Where(e => e.p.CompareTo(e.p1) != 0).Select(e => e.p).Count() == 0 ? 0 : -1;
+                result = _ipPermissions.Zip(compareWithSettings.IPPermissions, (p, p1) => p.CompareTo(p1)).All(r => r == 0) ? 0 : -1;
                 if (result != 0) return result;
 
                 // The remote agent fields are compared after the transfer-related ones, so a
@@ -782,7 +782,7 @@ namespace TFTPServer.InfrastructureServices
                 result = _remoteAgentPort.CompareTo(compareWithSettings.RemoteAgentPort);
                 if (result != 0) return result;
                 if (_remoteAgentIPPermissions.Count != compareWithSettings.RemoteAgentIPPermissions.Count) return -1;
-                result = _remoteAgentIPPermissions.SelectMany(p => compareWithSettings.RemoteAgentIPPermissions, (p, p1) => new { p, p1 }).Where(e => e.p.CompareTo(e.p1) != 0).Select(e => e.p).Count() == 0 ? 0 : -1;
+                result = _remoteAgentIPPermissions.Zip(compareWithSettings.RemoteAgentIPPermissions, (p, p1) => p.CompareTo(p1)).All(r => r == 0) ? 0 : -1;
                 if (result != 0) return result;
 
                 result = _isRemoteAgentEnabled.CompareTo(compareWithSettings.IsRemoteAgentEnabled);

@@ -169,6 +169,9 @@ namespace TFTPServer.NetworkOperationsManager
         {
             lock (_locker)
             {
+                // A tick that waited for the lock while the session finished has nothing to do.
+                if (Status != TFTPSessionStatus.Process)
+                    return;
                 if (_retryNumber < _tftpSettings.ResendCount)
                 {
                     _retryNumber++;
@@ -207,8 +210,17 @@ namespace TFTPServer.NetworkOperationsManager
                 try
                 {
                     StopUdpProcessing();
-                    if (_fileStream != null)
-                        _fileStream.Close();
+                    // A file that can't take its last buffered bytes (disk full) still lets the
+                    // session finish.
+                    try
+                    {
+                        if (_fileStream != null)
+                            _fileStream.Close();
+                    }
+                    catch (IOException e)
+                    {
+                        Trace.TraceError(e.Message);
+                    }
                     StopTimer();
                     _notifyProcessedTimer.Change(Timeout.Infinite, Timeout.Infinite);
                     FinishedTime = DateTime.Now;

@@ -115,10 +115,14 @@ namespace TFTPServer.NetworkOperationsManager
         private void AddBlockSizeToOACK(List<byte> DataBytes, long fileSize)
         {
             var blockSize = GetEnoughBlockSize(_initialDatagramm.Blksize, fileSize);
-            DataBytes.AddRange(GetBytesListFromString(UDPDatagrammParameterNames.blksize.ToString()));
-            DataBytes.Add(DatagramSeparator);
-            DataBytes.AddRange(GetBytesListFromString(blockSize.ToString()));
-            DataBytes.Add(DatagramSeparator);
+            // Only an option the client asked for is acknowledged; without it the default size holds.
+            if (IsExtendParamaterCanBeApplied(_initialDatagramm.Blksize))
+            {
+                DataBytes.AddRange(GetBytesListFromString(UDPDatagrammParameterNames.blksize.ToString()));
+                DataBytes.Add(DatagramSeparator);
+                DataBytes.AddRange(GetBytesListFromString(blockSize.ToString()));
+                DataBytes.Add(DatagramSeparator);
+            }
             _blockSize = blockSize;
         }
 

@@ -337,10 +337,9 @@ namespace TFTPServer.NetworkOperationsManager
         {
             bool isServerRunned = Status == TFTPServerStatus.Listening;
             // Set before Stop so that Stop keeps Status at Listening and Run passes its early
-            // return; Run clears the flag in its finally block whether it succeeds or throws.
-            _isRestart = true;
-            // If the server is not listening, the flag stays set until the next Run call clears
-            // it, so a later Stop or the pending-stop handler ignores it until then.
+            // return; Run clears the flag in its finally block whether it succeeds or throws. A
+            // server that is not listening is left as it is, so a pending stop still completes.
+            _isRestart = isServerRunned;
             if (isServerRunned)
             {
                 try
@@ -434,6 +433,7 @@ namespace TFTPServer.NetworkOperationsManager
                 {
                     _serverStatus = value;
                     OnPropertyChanged(StatusChangedArgs);
+                    RaiseTFTPStatusChanged();
                 }
             }
         }

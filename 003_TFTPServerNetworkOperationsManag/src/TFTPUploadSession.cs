@@ -213,6 +213,8 @@ namespace TFTPServer.NetworkOperationsManager
         {
             StopTimer();
             int readedBytesNumber = SaveData(datagramm);
+            if (Status != TFTPSessionStatus.PROCESSING)
+                return;
             Processed += readedBytesNumber;
             bool checkUploaded = CheckUploaded();
             if (checkUploaded)
@@ -252,6 +254,7 @@ namespace TFTPServer.NetworkOperationsManager
             {
                 SendError(TFTPErrorCode.DISK_FULL);
                 LogError(Resources.TFTPUploadSession_SaveData_Writing_file_error_);
+                Finish(TFTPSessionStatus.Failt);
                 return 0;
             }
         }

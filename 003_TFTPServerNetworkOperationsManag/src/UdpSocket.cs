@@ -72,16 +72,22 @@ namespace TFTPServer.NetworkOperationsManager
 				try
 				{
 					Trace.TraceError("Socket exception in UDP:{0} {1} {2}", ex.Message, ex.SocketErrorCode, ex.ErrorCode);
-					_client.Close();
-					// The socket is rebuilt on the same local endpoint and receiving restarts
-					// once; if that also fails, it is only logged and no further receive is
-					// queued.
-					_client = new UdpClient(_localEndPoint);
-					_client.BeginReceive(ReceiveDone, null);
+					// Under Stop's lock, so a socket rebuilt here is not left open after Stop.
+					lock (_locker)
+					{
+						if (_isStopped)
+							return;
+						_client.Close();
+						// The socket is rebuilt on the same local endpoint and receiving restarts
+						// once; if that also fails, it is only logged and no further receive is
+						// queued.
+						_client = new UdpClient(_localEndPoint);
+						_client.BeginReceive(ReceiveDone, null);
+					}
 				}
 				catch (Exception e)
 				{
-					Trace.TraceError("Unhandled exception in UDP socket...", e.Message);
+					Trace.TraceError("Unhandled exception in UDP socket... {0}", e.Message);
 				}
 			}
 		}

@@ -162,15 +162,15 @@ namespace TFTPServer.RemoteAgent
         public static byte[] MakeSetRootFolderCommand(string rootFolder)
         {
             const int prefixBytesCount = 3;
-            byte[] command = new byte[prefixBytesCount + rootFolder.Length];
+            byte[] command = new byte[prefixBytesCount + Encoding.UTF8.GetByteCount(rootFolder)];
             SetCommandHeaderBytes(command, RemoteConstants.RemoteCommands.CmdSetRootFolder);
-            Encoding.ASCII.GetBytes(rootFolder, 0, rootFolder.Length, command, prefixBytesCount);
+            Encoding.UTF8.GetBytes(rootFolder, 0, rootFolder.Length, command, prefixBytesCount);
             return command;
         }
 
         public static string GetRootFolder(byte[] data)
         {
-            string message = Encoding.ASCII.GetString(data, 3, data.Length - 3);
+            string message = Encoding.UTF8.GetString(data, 3, data.Length - 3);
             return message;
         }
 
@@ -388,7 +388,7 @@ namespace TFTPServer.RemoteAgent
         {
             try
             {
-                IFormatter formatter = new BinaryFormatter();
+                IFormatter formatter = new BinaryFormatter { Binder = new SettingsInfoBinder() };
                 MemoryStream settingsStream = new MemoryStream(data, 3, data.Length - 3);
                 TFTPServerSettingsInfo serverSettings = (TFTPServerSettingsInfo)formatter.Deserialize(settingsStream);
                 return serverSettings;
@@ -396,6 +396,29 @@ namespace TFTPServer.RemoteAgent
             catch
             {
                 throw new ArgumentException(IncorrectCommandMessage);
+            }
+        }
+
+        /// <summary>
+        /// Lets a configuration message build only the types that a TFTPServerSettingsInfo holds.
+        /// </summary>
+        private sealed class SettingsInfoBinder : SerializationBinder
+        {
+            private static readonly Type[] AllowedTypes =
+                {
+                    typeof(TFTPServerSettingsInfo), typeof(List<IPPermission>), typeof(IPPermission), typeof(IPPermission[]),
+                    typeof(IPAddress), typeof(System.Net.Sockets.AddressFamily), typeof(ushort[]), typeof(FileNamesConflictResolve),
+                    typeof(FileTransferPermissions), typeof(LoggingDetailsLevel)
+                };
+
+            public override Type BindToType(string assemblyName, string typeName)
+            {
+                Type type = AllowedTypes.FirstOrDefault(t => t.FullName == typeName);
+                if (type == null)
+                {
+                    throw new SerializationException(IncorrectCommandMessage);
+                }
+                return type;
             }
         }
 

@@ -332,11 +332,13 @@ namespace TFTPServer.RemoteAgent
             }
             catch (System.Net.Sockets.SocketException)
             {
-                LogInformation(Properties.Resources.TFTPServer_Run_Port_is_busy__Server_can_not_be_started___);
+                LogError(Properties.Resources.TFTPServer_Run_Port_is_busy__Server_can_not_be_started___);
+                SendError(block.EndPoint, RemoteConstants.ErrorCodes.UnknownError, GetCommand(block));
             }
             catch (Exception)
             {
-                LogInformation(Properties.Resources.TFTPTool_Start_Error_starting_server_on_startup_);
+                LogError(Properties.Resources.TFTPTool_Start_Error_starting_server_on_startup_);
+                SendError(block.EndPoint, RemoteConstants.ErrorCodes.UnknownError, GetCommand(block));
             }        
         }
 
@@ -346,7 +348,8 @@ namespace TFTPServer.RemoteAgent
 
             if (!isExist)
             {
-                _subscribers.Add(block.EndPoint);
+                lock (_subscribers)
+                    _subscribers.Add(block.EndPoint);
             }
 
             LogInformation(Properties.Resources.RemoteAgent_ExecuteStartSession_Session_start_executed_);
@@ -357,7 +360,8 @@ namespace TFTPServer.RemoteAgent
         {
             var endPointToRemove = _subscribers.FirstOrDefault(p => p.Equals(block.EndPoint));
 
-            _subscribers.Remove(endPointToRemove);
+            lock (_subscribers)
+                _subscribers.Remove(endPointToRemove);
 
             SendACK(block);
         }
@@ -485,11 +489,16 @@ namespace TFTPServer.RemoteAgent
 
         private void NotifySubscribers(byte[] data)
         {
-            foreach (var remote in _subscribers)
+            // Its own lock, not _locker: the server raises its events under its lock, which a
+            // command holding _locker may be waiting for.
+            lock (_subscribers)
             {
-                if (IsConnectionAllowed(((IPEndPoint) remote).Address))
+                foreach (var remote in _subscribers)
                 {
-                    SendData(remote, data);
+                    if (IsConnectionAllowed(((IPEndPoint) remote).Address))
+                    {
+                        SendData(remote, data);
+                    }
                 }
             }
         }

@@ -32,8 +32,8 @@ namespace TFTPServer.UI
 			// null and the next line throws.
 			PropertyInfo property = type.GetProperty(PropertyToEvaluate);            
 
-			// A property value of null makes ToString throw here.
-			if (property.GetValue(item, null).ToString() == PropertyValueToChange)
+			// A property value of null matches no text, so it gets the default template.
+			if (property.GetValue(item, null)?.ToString() == PropertyValueToChange)
 			{
 				return IndeterminateTemplate;
 			}

@@ -57,11 +57,17 @@ namespace TFTPWindowsService
         {
             _settingsFileWathcer.EnableRaisingEvents = false;
 
-            base.SavePersistingSettings(fileName);
+            try
+            {
+                base.SavePersistingSettings(fileName);
 
-            SendConfigurationChanged();
-
-            _settingsFileWathcer.EnableRaisingEvents = true;
+                SendConfigurationChanged();
+            }
+            finally
+            {
+                // Watching resumes even when the save fails.
+                _settingsFileWathcer.EnableRaisingEvents = true;
+            }
         }
         #endregion
 
@@ -95,9 +101,9 @@ namespace TFTPWindowsService
 
                 SaveLog(log, LogMessageType.Error);
 
-                // The exception is rethrown from a watcher event handler, after logging, so it
-                // does not reach whoever changed the file.
-                throw new Exception(log, ex);
+                // Only logged: nothing above a watcher event handler would catch it, and the
+                // settings in force stay until the file loads again.
+                return;
             }
 
             // Settings are applied only after they have loaded.
@@ -110,8 +116,6 @@ namespace TFTPWindowsService
                 string log = string.Format(Resources.TFTPService_InitializeEnvironment_Error_on_InitializeEnvironment_on_configurationManager_ApplySettings______0_, ex.Message);
 
                 SaveLog(log, LogMessageType.Error);
-
-                throw new Exception(log, ex);
             }
         }
 

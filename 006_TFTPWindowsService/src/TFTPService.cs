@@ -258,7 +258,8 @@ namespace TFTPWindowsService
                 if (_server.Sessions.Count != 0)
                 {
                     var ev = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, _server.Sessions);
-                    SessionsCollectionChanged(null, ev);
+                    // Only sent: the sessions are already watched since they were added.
+                    Task.Factory.StartNew(() => WCFService.SendSessionsCollectionChanged(ev));
                 }
             }
             else if (_server.Status != TFTPServerStatus.Running &&
@@ -280,10 +281,16 @@ namespace TFTPWindowsService
         {
             string mess = Resources.TFTPService_SoftStopTFTPServer_Soft_stopping_TFTP_server;
             SaveLog(mess, LogMessageType.Info);
-            _server.Stop();
-            // The service is not stopped here. Running sessions finish, and
-            // SessionsCollectionChanged stops the service when the session count reaches zero.
+            // Raised before Stop, so the Stopped status that Stop may cause is treated as part of
+            // the drain.
             _isPendingStop = true;
+            _server.Stop();
+            // Running sessions finish, and SessionsCollectionChanged stops the service when the
+            // session count reaches zero; with none running, the drain is already over.
+            if (_server.Sessions.Count == 0)
+            {
+                Stop();
+            }
         }
 
         private void TerminateTFTPServer()

@@ -12,8 +12,8 @@ namespace TFTPWindowsService
 {
     /// <summary>
     /// Reentrant concurrency lets a service operation call back into a client while the call is
-    /// still in progress; the static callback list is not locked, so it relies on calls not
-    /// overlapping.
+    /// still in progress; the static callback list changes under its lock, and notifications go
+    /// to a copy of it.
     /// </summary>
     [ServiceBehavior(IncludeExceptionDetailInFaults = true, ConcurrencyMode = ConcurrencyMode.Reentrant)]
     public class WCFService : IWCFService
@@ -82,7 +82,8 @@ namespace TFTPWindowsService
 
                 if (ServiceHost != null)
                 {
-                    ServiceHost.Close();
+                    // Abort, as Close throws on a host that failed to open.
+                    ServiceHost.Abort();
                 }
 
                 eventLog.WriteEntry(Resources.WCFService_StartWCFService_Closed_WCF_service);
@@ -107,7 +108,8 @@ namespace TFTPWindowsService
         /// </summary>
         private static void RemoveCallback(ClientCallback cb)
         {
-            _clientCallbacks.Remove(cb);
+            lock (_clientCallbacks)
+                _clientCallbacks.Remove(cb);
 
             if (_clientCallbacks.Count == 0)
             {
@@ -147,7 +149,8 @@ namespace TFTPWindowsService
                 // it is listed and notifications can reach it from several threads at once.
                 clientCallback.SendReloadSettings();
 
-                _clientCallbacks.Add(clientCallback);
+                lock (_clientCallbacks)
+                    _clientCallbacks.Add(clientCallback);
 
                 // A count of exactly 1 means this client turned the list from empty to non-empty;
                 // the handler runs on a task so the one-way call returns without waiting for it.
@@ -189,6 +192,12 @@ namespace TFTPWindowsService
 
 
         #region [PRIVATE METHODS...]
+        private static List<ClientCallback> ClientCallbacks()
+        {
+            lock (_clientCallbacks)
+                return _clientCallbacks.ToList();
+        }
+
         private static void RiseOnCallbackClientSubscribed()
         {
             if (OnCallbackClientSubscribed != null)
@@ -212,9 +221,8 @@ namespace TFTPWindowsService
             {
                 try
                 {
-                    // Enumerating the list while RemoveCallback or RegisterToListen changes it
-                    // throws, which the general catch handles.
-                    foreach (ClientCallback cb in _clientCallbacks)
+                    // A copy, so RemoveCallback or RegisterToListen can change the list meanwhile.
+                    foreach (ClientCallback cb in ClientCallbacks())
                     {
                         if (cb != null)
                         {
@@ -254,7 +262,7 @@ namespace TFTPWindowsService
             {
                 try
                 {
-                    foreach (ClientCallback cb in _clientCallbacks)
+                    foreach (ClientCallback cb in ClientCallbacks())
                     {
                         if (cb != null)
                         {
@@ -288,7 +296,7 @@ namespace TFTPWindowsService
             {
                 try
                 {
-                    foreach (ClientCallback cb in _clientCallbacks)
+                    foreach (ClientCallback cb in ClientCallbacks())
                     {
                         if (cb != null)
                         {
@@ -325,7 +333,7 @@ namespace TFTPWindowsService
             {
                 try
                 {
-                    foreach (ClientCallback cb in _clientCallbacks)
+                    foreach (ClientCallback cb in ClientCallbacks())
                     {
                         if (cb != null)
                         {
@@ -363,7 +371,7 @@ namespace TFTPWindowsService
             {
                 try
                 {
-                    foreach (ClientCallback cb in _clientCallbacks)
+                    foreach (ClientCallback cb in ClientCallbacks())
                     {
                         if (cb != null)
                         {

@@ -110,9 +110,8 @@ namespace TFTPServer.NetworkOperationsManager.UDPDatagramms
         #region Private methods
         private static string GetErrorMessageCodeFromDatagramm(byte[] datagrammData)
         {
-            // Everything after the first four bytes is decoded, so the trailing zero terminator
-            // and any later bytes stay in the returned message.
-            return Encoding.ASCII.GetString(datagrammData.Skip(4).ToArray());
+            // The message runs from the fifth byte up to its zero terminator.
+            return Encoding.ASCII.GetString(datagrammData.Skip(4).TakeWhile(b => b != 0).ToArray());
         }
 
         private TFTPErrorCode GetErrorCodeFromDatagramm(byte[] datagrammData)
@@ -120,9 +119,9 @@ namespace TFTPServer.NetworkOperationsManager.UDPDatagramms
             // The two code bytes are read big-endian: bytes 0x01 and 0x02 give 256 * 1 + 2 = 258,
             // assuming BYTE_MAXIMUM is 255.
             int result = ((TFTPMaxBytesData.BYTE_MAXIMUM + 1) * datagrammData[2] + datagrammData[3]);
-            // Any value above the dictionary count (nine entries, so above 9) falls back to code
-            // 0; a value equal to the count is still cast through unchanged.
-            var errorCode = (TFTPErrorCode)((result > ErroMessages.Count) ? 0 : result);
+            // Any value from the dictionary count up (nine entries, codes 0 to 8) falls back to
+            // code 0.
+            var errorCode = (TFTPErrorCode)((result >= ErroMessages.Count) ? 0 : result);
             return errorCode;
         }
 

@@ -59,6 +59,8 @@ namespace TFTPServer.NetworkOperationsManager.UDPDatagramms
             var dataString = Encoding.ASCII.GetString(datagrammData.Skip(2).ToArray()).Split(new string[] { "\0" }, StringSplitOptions.None).ToList();
             _fileName = GetFileNameFromDatagramm(dataString[0]);
             _mode = GetModeFromDatagramm(dataString[1]);
+            // Option names are case-insensitive, so they are matched in lower case; the file name keeps its case.
+            dataString = dataString.Select((s, i) => i < 2 ? s : s.ToLowerInvariant()).ToList();
             _blksize = GetBlksizeFromDatagramm(dataString);
             _timeout = GetTimeoutFromDatagramm(dataString);
             _size = GetSizeFromDatagramm(dataString);
@@ -73,7 +75,7 @@ namespace TFTPServer.NetworkOperationsManager.UDPDatagramms
         private TFTPModes GetModeFromDatagramm(string datagrammData)
         {
             TFTPModes tftpMode;
-            if (TFTPModes.TryParse(datagrammData, out tftpMode))
+            if (TFTPModes.TryParse(datagrammData, true, out tftpMode))
             {
                 return tftpMode;
             }

@@ -21,6 +21,7 @@ namespace TFTPServer.UI.View
             // does not fire for it.
             vldTransfer.IsEnabled = tbTransfer.IsEnabled;
             vldFileSizeUploadLimit.IsEnabled = tbUploadLimit.IsEnabled;
+            vldRemoteAgentPort.IsEnabled = tbRemoteAgentPort.IsEnabled;
         }
         public bool FormHasErrors
         {

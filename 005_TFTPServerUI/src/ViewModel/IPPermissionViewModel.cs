@@ -46,8 +46,8 @@ namespace TFTPServer.UI.ViewModel
         }
 
 		/// <summary>
-		/// On a failed commit the user chooses Yes to close without saving, or No to discard the
-		/// changes and start a fresh edit.
+		/// On a failed commit the user chooses Yes to stay and repair the entry, or No to discard
+		/// the changes and close without saving.
 		/// </summary>
 		private void OkExecute()
 		{
@@ -59,14 +59,10 @@ namespace TFTPServer.UI.ViewModel
 			else
 			{
 				var dialog = _messageBoxService.ShowYesNo(string.Format(Resources.IPPermissionViewModel_OkExecute_, _view.ErrorMessage));
-                if (dialog)
-                {
-                    Messenger.Default.Send(new CloseWindowMessage(_view.ViewName, false));
-                }
-                else
+                if (!dialog)
                 {
                     _view.CancelEdit();
-                    _view.BeginEdit();
+                    Messenger.Default.Send(new CloseWindowMessage(_view.ViewName, false));
                 }
 			}
 		}

@@ -64,16 +64,12 @@ namespace TFTPServer.UI.ViewModel
 			else
 			{
 				bool doRepair = _messageBoxService.ShowYesNo(string.Format(TFTPServer.UI.Properties.Resources.RemoteAgentPermissionViewModel_OkExecute_, _view.ErrorMessage));
-				// Yes closes the dialog with a false result; No discards the edits and restarts
-				// editing so the window stays open.
-				if (doRepair)
-				{
-					Messenger.Default.Send(new CloseWindowMessage(_view.ViewName, false));
-				}
-				else
+				// Yes keeps the window open with the entry as typed, so it can be repaired; No
+				// discards the edits and closes the dialog with a false result.
+				if (!doRepair)
 				{
 					_view.CancelEdit();
-					_view.BeginEdit();
+					Messenger.Default.Send(new CloseWindowMessage(_view.ViewName, false));
 				}
 
 			}

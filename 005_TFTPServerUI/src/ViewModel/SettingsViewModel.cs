@@ -559,6 +559,7 @@ namespace TFTPServer.UI.ViewModel
                 ServerSettings.IsServiceInstalled = !UninstallServiceProcedure();
                 if (!ServerSettings.IsServiceInstalled)
                 {
+                    _configurationManager.SavePersistingSettings();
                     _logger.EndSaveToFile();
                     RestartApplication();
                 }
